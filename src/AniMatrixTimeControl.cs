@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder with no behaviour.
+/// </summary>
+public class AniMatrixTimeControl : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start ()
+    {
+	
+	}
+	
+	// Update is called once per frame
+	void Update ()
+    {
+	
+	}
+}

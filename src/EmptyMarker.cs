@@ -1,0 +1,5 @@
+/// <summary>
+/// Has no members and no behaviour.
+/// </summary>
+internal class EmptyMarker {
+}
