@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AirBallonScript : MonoBehaviour 
 {
-	private GameControllerScript gameController;		
+	private InGameLevelController gameController;		
 	private PlayerControllerScript targetPlayer;		
 
 	public bool holdOnGameplay;
@@ -27,7 +27,7 @@ public class AirBallonScript : MonoBehaviour
 
 	private void Start () 
 	{
-		gameController = Camera.main.GetComponent<GameControllerScript>();
+		gameController = Camera.main.GetComponent<InGameLevelController>();
 		targetPlayer = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerControllerScript>();
 
 		// The starting horizontal gap, kept positive so the balloon always aims ahead of the

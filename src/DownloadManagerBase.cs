@@ -7,7 +7,7 @@ public class DownloadManagerBase : MonoBehaviour
 {
 
     [HideInInspector]
-    public string assetsServerUri = "http://downloads.example/assets/app/high/"; 
+    public string assetsServerUri = AssetBundleBase.bundleHost;
 
     [HideInInspector]
     public static string[][] sceneLevels = new string[][] 

@@ -202,6 +202,12 @@ public class InGameLevelController : MonoBehaviour {
 		DebugHelpers.Log ("In Game Level initialized.");
 	}
 
+	void FixedUpdate()
+	{
+		// GameScreen loads after Start, so its UI handler is looked for each physics step until found.
+		FindAndSetGameUIHandler ();
+	}
+
 	// Method for removing the listeners.
 	public void RemoveCallbacks()
 	{
