@@ -104,6 +104,9 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Objects() { return objects.ToArray(); }
 
+        /// <summary>The objects active in the hierarchy, in the order they were made.</summary>
+        public static List<GameObject> ActiveObjects() { return objects.FindAll(delegate (GameObject go) { return go.activeInHierarchy; }); }
+
         internal static void Register(GameObject go) { objects.Add(go); }
 
         static IEnumerable<MonoBehaviour> Behaviours()

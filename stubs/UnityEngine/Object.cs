@@ -112,6 +112,16 @@ namespace UnityEngine
             return default(T);
         }
 
+        public T[] GetComponents<T>()
+        {
+            List<T> found = new List<T>();
+            foreach (Component c in components)
+            {
+                if (c is T && !c.destroyed) found.Add((T)(object)c);
+            }
+            return found.ToArray();
+        }
+
         public T AddComponent<T>() where T : Component, new()
         {
             T c = new T();
