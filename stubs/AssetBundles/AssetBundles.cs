@@ -56,16 +56,6 @@ namespace AssetBundles
 	/// </summary>
 	public class AssetBundleLoadDoneOperation : AssetBundleLoadOperation
 	{
-		/// <summary>
-		/// Null on success; otherwise what went wrong.
-		/// </summary>
-		public string Error { get; private set; }
-
-		public AssetBundleLoadDoneOperation (string error = null)
-		{
-			Error = error;
-		}
-
 		public override bool IsDone ()
 		{
 			return true;
@@ -77,50 +67,29 @@ namespace AssetBundles
 	/// </summary>
 	public class AssetBundleLoadLevelOperation : AssetBundleLoadOperation
 	{
-		public string AssetBundleName { get; private set; }
-		public string LevelName { get; private set; }
-		public bool IsAdditive { get; private set; }
-		public AsyncOperation Request { get; private set; }
+		private readonly AsyncOperation request;
 
-		public AssetBundleLoadLevelOperation (string assetBundleName, string levelName, bool isAdditive, AsyncOperation request)
+		public AssetBundleLoadLevelOperation (AsyncOperation request)
 		{
-			AssetBundleName = assetBundleName;
-			LevelName = levelName;
-			IsAdditive = isAdditive;
-			Request = request;
+			this.request = request;
 		}
 
 		public override bool IsDone ()
 		{
-			return Request == null || Request.isDone;
+			return request.isDone;
 		}
 	}
 
 	public static class AssetBundleManager
 	{
-		private const string FileScheme = "file://";
+		private static string sourceFolder = string.Empty;
 
 		/// <summary>
-		/// The URL set by SetSourceAssetBundleURL, as given.
+		/// Bundles are read from this folder (a file URL), under the platform's name.
 		/// </summary>
-		public static string BaseDownloadingURL { get; private set; }
-
 		public static void SetSourceAssetBundleURL (string url)
 		{
-			BaseDownloadingURL = url;
-		}
-
-		/// <summary>
-		/// The folder bundles are read from: the source URL without its "file://".
-		/// </summary>
-		public static string SourceFolder {
-			get {
-				string url = BaseDownloadingURL ?? string.Empty;
-				if (url.StartsWith (FileScheme, System.StringComparison.OrdinalIgnoreCase)) {
-					url = url.Substring (FileScheme.Length);
-				}
-				return url;
-			}
+			sourceFolder = url.StartsWith ("file://") ? url.Substring ("file://".Length) : url;
 		}
 
 		/// <summary>
@@ -132,32 +101,18 @@ namespace AssetBundles
 		}
 
 		/// <summary>
-		/// Where the bundle file of that name is expected:
-		/// &lt;source folder&gt;/&lt;platform name&gt;/&lt;bundle name&gt;.
-		/// </summary>
-		public static string GetBundlePath (string assetBundleName)
-		{
-			return Path.Combine (SourceFolder, Utility.GetPlatformName (), assetBundleName ?? string.Empty);
-		}
-
-		/// <summary>
-		/// Opens the level when its bundle file exists; otherwise logs the missing bundle, opens
+		/// Opens the level when its bundle file exists; otherwise reports the missing bundle, opens
 		/// nothing and returns an operation that is already done.
 		/// </summary>
 		public static AssetBundleLoadOperation LoadLevelAsync (string assetBundleName, string levelName, bool isAdditive)
 		{
-			string bundlePath = GetBundlePath (assetBundleName);
-			if (string.IsNullOrEmpty (assetBundleName) || !File.Exists (bundlePath)) {
-				string error = "AssetBundleManager: asset bundle '" + assetBundleName + "' not found at " + bundlePath
-					+ "; level '" + levelName + "' not loaded";
-				Debug.Log (error);
-				return new AssetBundleLoadDoneOperation (error);
+			string bundlePath = Path.Combine (sourceFolder, Utility.GetPlatformName (), assetBundleName);
+			if (!File.Exists (bundlePath)) {
+				Debug.Log ("AssetBundleManager: asset bundle '" + assetBundleName + "' not found at " + bundlePath + "; level '" + levelName + "' not loaded");
+				return new AssetBundleLoadDoneOperation ();
 			}
 
-			AsyncOperation request = isAdditive
-				? Application.LoadLevelAdditiveAsync (levelName)
-				: Application.LoadLevelAsync (levelName);
-			return new AssetBundleLoadLevelOperation (assetBundleName, levelName, isAdditive, request);
+			return new AssetBundleLoadLevelOperation (isAdditive ? Application.LoadLevelAdditiveAsync (levelName) : Application.LoadLevelAsync (levelName));
 		}
 	}
 }
