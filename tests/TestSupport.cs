@@ -15,7 +15,7 @@ namespace GooseGame.Tests
     /// </summary>
     public abstract class GameTest : IDisposable
     {
-        protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "goosegame-tests");
+        protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "goosegame-tests-" + Environment.ProcessId);
 
         protected GameTest()
         {

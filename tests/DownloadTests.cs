@@ -1,0 +1,244 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using GooseGame.Example;
+using UnityEngine;
+using Xunit;
+
+namespace GooseGame.Tests
+{
+    /// <summary>J1 boot, J2 routing, J3 asset download, J19 ads.</summary>
+    public class DownloadTests : GameTest
+    {
+        AssetServer.AssetServer server;
+
+        static string Bundles(string platform = "Linux") { return Path.Combine(DataPath, platform); }
+
+        /// <summary>The replacement server on port 80.</summary>
+        void StartServer()
+        {
+            server = new AssetServer.AssetServer(80);
+            server.Start();
+        }
+
+        /// <summary>The request line the game's client logged.</summary>
+        static void Requested(string url) { Assert.Contains("GET " + url + " HTTP/1.1", string.Join("\n", Debug.messages)); }
+
+        public override void Dispose()
+        {
+            if (server != null) server.Stop();
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            base.Dispose();
+        }
+
+        /// <summary>A kept object that starts the routing coroutines, with SceneManagerInit started.</summary>
+        static MonoBehaviour Host()
+        {
+            GameObject go = new GameObject("Host");
+            Object.DontDestroyOnLoad(go);
+            go.AddComponent<SceneManagerInit>();
+            MonoBehaviour host = go.AddComponent<HostBehaviour>();
+            EngineHost.Frame();
+            return host;
+        }
+
+        /// <summary>Starts a routing coroutine; the first bundle load takes frames more to set up.</summary>
+        static void Route(MonoBehaviour host, System.Collections.IEnumerator load, int frames = 3)
+        {
+            host.StartCoroutine(load);
+            for (int i = 0; i < frames; i++) EngineHost.Frame();
+        }
+
+        [Fact]
+        public void SplashClearsCacheOnFirstLaunchOnlyAndOpensStoryBoardOrMainScreen()
+        {
+            Screen.autorotateToPortrait = true;
+            EngineHost.OpenScene("Splash");
+            SplashScreenHandler splash = Find("SplashScreenHandler").GetComponent<SplashScreenHandler>();
+            GameObject loading = splash.loadingScreen;
+            EngineHost.Frame();
+            Assert.Equal(1, Caching.cleanCount);
+            Assert.Same(loading, SceneManager.loadingScreen);
+            Assert.True(splash.GetComponent<SceneManagerInit>() != null);
+            Assert.Equal(ScreenOrientation.AutoRotation, Screen.orientation);
+            Assert.False(Screen.autorotateToPortrait);
+
+            EngineHost.Step(2.9f);
+            Assert.Equal("Splash", Application.loadedLevelName);
+            EngineHost.Step(0.2f);
+            Assert.Equal("StoryBoard", Application.loadedLevelName);
+            Assert.True(splash.splashScreen == null && splash != null, "splash destroyed, its handler kept");
+            Assert.True(loading.activeSelf, "loading screen shown");
+
+            // Next launch, prefs kept: no second clean; storyboard.hide routes to MainScreen.
+            Downloaded("forest");
+            PlayerPrefs.SetInt("storyboard.hide", 1);
+            EngineHost.OpenScene("Splash");
+            EngineHost.Step(3.1f);
+            Assert.Equal(1, Caching.cleanCount);
+            Assert.Equal("MainScreen", Application.loadedLevelName);
+            NoErrors();
+        }
+
+        [Fact]
+        public void RoutingOpensDownloadedLevelsThroughBundlesElseDownloadScreen()
+        {
+            MonoBehaviour host = Host();
+            Downloaded("forest");
+            Route(host, SceneManager.LoadLevel("Level01"));
+            Assert.Equal("Level01", Application.loadedLevelName);
+            Route(host, SceneManager.LoadScene("GameScreen", true));
+            Assert.True(GameObject.Find("Goose") != null && GameObject.Find("InGameUIHandler") != null, "GameScreen added beside the level");
+            Route(host, SceneManager.LoadScene("MainScreen"));
+            Route(host, SceneManager.RetryLastGameLevel());
+            Assert.Equal("Level01", Application.loadedLevelName);
+
+            // Flag set but no bundle file: nothing opens.
+            PlayerPrefs.SetInt("winter.isDownloaded_R2", 1);
+            Route(host, SceneManager.LoadLevel("Level08"));
+            Assert.Equal("Level01", Application.loadedLevelName);
+            PlayerPrefs.SetInt("winter.isDownloaded_R2", 0);
+
+            Route(host, SceneManager.LoadScene("Level09"));
+            Assert.Equal("DownloadScreen", Application.loadedLevelName);
+            Assert.Equal("Level09", PlayerPrefs.GetString("mommygoose.downloadlevel"));
+
+            // DownloadScene goes to DownloadScreen even for a downloaded level, which then opens it.
+            Route(host, SceneManager.DownloadScene("Level02"), 1);
+            Assert.Equal("DownloadScreen", Application.loadedLevelName);
+            Assert.Equal("Level02", PlayerPrefs.GetString("mommygoose.downloadlevel"));
+            EngineHost.Step(0.1f);
+            Assert.Equal("Level02", Application.loadedLevelName);
+            NoErrors();
+        }
+
+        [Fact]
+        public void DownloadScreenDownloadsUnzipsAndOpensTheLevel()
+        {
+            MonoBehaviour host = Host();
+            Downloaded("forest");
+            StartServer();
+            Route(host, SceneManager.LoadLevel("Level08"));
+            AssetBundleLoader loader = Find("AssetBundleLoader").GetComponent<AssetBundleLoader>();
+            EngineHost.Step(0.5f);
+            Assert.Equal("Downloading additional assets...12mb/12mb (100%)", loader.progressText.text);
+            Assert.Equal(0, PlayerPrefs.GetInt("winter.isDownloaded_R2"));
+            Assert.True(loader.downloadingIndicator.activeSelf, "unzip waits 2 s");
+            EngineHost.Step(2.1f);
+            Assert.False(loader.downloadingIndicator.activeSelf);
+            Assert.Equal(1, PlayerPrefs.GetInt("winter.isDownloaded_R2"));
+            Assert.Equal("Level08", Application.loadedLevelName);
+            Assert.True(File.Exists(Path.Combine(Bundles(), "level13scene")));
+            Assert.False(File.Exists(Path.Combine(DataPath, "mommygoose.linux.winter.zip")));
+            Requested("http://localhost/assets/app/high/mommygoose.linux.winter.zip");
+            NoErrors();
+        }
+
+        [Fact]
+        public void DownloadErrorsShowRetryAndRetryLoadSucceedsOnceTheServerIsUp()
+        {
+            MonoBehaviour host = Host();
+            Downloaded("forest");
+            Screen.SetResolution(800, 480);
+            Route(host, SceneManager.LoadLevel("Level08"));
+            AssetBundleLoader loader = Find("AssetBundleLoader").GetComponent<AssetBundleLoader>();
+            EngineHost.Step(0.2f);
+            Assert.True(loader.failedRetryIndicator.activeSelf && !loader.downloadingIndicator.activeSelf, "server down: retry shown");
+
+            StartServer();
+            loader.RetryLoad();
+            Assert.False(loader.failedRetryIndicator.activeSelf);
+            EngineHost.Step(0.5f);
+            Assert.Contains("5mb/5mb (100%)", loader.progressText.text);
+            EngineHost.Step(2.1f);
+            Assert.Equal("Level08", Application.loadedLevelName);
+            Requested("http://localhost/assets/app/low/mommygoose.linux.winter.zip");
+
+            // A host without the /high/ folder answers 404: retry shown, nothing downloaded.
+            AssetBundleBase.bundleHost = "http://localhost/assets/app/";
+            PlayerPrefs.SetInt("forest.isDownloaded_R2", 0);
+            Route(host, SceneManager.LoadLevel("Level01"));
+            loader = Find("AssetBundleLoader").GetComponent<AssetBundleLoader>();
+            EngineHost.Step(0.2f);
+            Assert.True(loader.failedRetryIndicator.activeSelf, "404: retry shown");
+            Assert.Equal(0, PlayerPrefs.GetInt("forest.isDownloaded_R2"));
+            Assert.Contains(Debug.messages, m => m.StartsWith("HTTP/1.1 404"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void DownloadManagerIOSDownloadsAndUnzipsIntoTheIOSFolder()
+        {
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            StartServer();
+            GameObject go = new GameObject("Downloader");
+            DownloadManagerIOS ios = go.AddComponent<DownloadManagerIOS>();
+            int last = -1;
+            bool done = false;
+            ios.OnDownloadStart += delegate { };
+            ios.OnDownloadProgress += delegate (int p) { last = p; };
+            ios.OnDownloadCompleted += delegate { done = true; };
+            ios.DownloadLevel(go.AddComponent<DownloadManagerBase>().GetBatchDownloadUrl("forest"));
+            EngineHost.Step(0.5f);
+            Assert.True(done && last == 100);
+            Assert.True(File.Exists(Path.Combine(Bundles("iOS"), "level01scene")));
+            Assert.False(File.Exists(Path.Combine(DataPath, "mommygoose.ios.forest.zip")));
+            NoErrors();
+        }
+
+        [Fact]
+        public void DownloadManagerAndroidFollowsTheJavaHelpersStatus()
+        {
+            const string helperClass = "com.cynotra.gilbert.libandroid.DownloadHelper";
+            AndroidJavaClass helper = new AndroidJavaClass(helperClass);
+            string asked = null;
+            AndroidJavaClass.SetCall(helperClass, "GetDataPath", delegate { return DataPath; });
+            AndroidJavaClass.SetCall(helperClass, "DownloadFile", delegate (object[] a) { asked = (string)a[0]; return null; });
+            DownloadManagerAndroid android = new GameObject("Downloader").AddComponent<DownloadManagerAndroid>();
+            int progress = -1, completed = 0;
+            string error = null;
+            android.OnDownloadStart += delegate { };
+            android.OnDownloadProgress += delegate (int p) { progress = p; };
+            android.OnDownloadError += delegate (string e) { error = e; };
+            android.OnDownloadCompleted += delegate { completed++; };
+            EngineHost.Frame();
+            Assert.Equal(DataPath, android.GetAppDataDir());
+
+            const string url = "http://localhost/assets/app/high/mommygoose.android.forest.zip";
+            android.DownloadLevel(url);
+            Assert.Equal(url, asked);
+            helper.SetStatic("downloadStatus", 1);
+            helper.SetStatic("progressRate", 40);
+            EngineHost.Frame();
+            Assert.Equal(40, progress);
+            helper.SetStatic("downloadStatus", 3);
+            helper.SetStatic("errorMessage", "no network");
+            EngineHost.Frame();
+            Assert.Equal("no network", error);
+            helper.SetStatic("downloadStatus", 1);
+            helper.SetStatic("progressRate", 60);
+            EngineHost.Frame();
+            Assert.Equal(40, progress);
+
+            android.DownloadLevel(url);
+            string zip = Path.Combine(DataPath, "mommygoose.android.forest.zip");
+            File.WriteAllBytes(zip, AssetServer.AssetServer.BatchZip("/high/mommygoose.android.forest.zip"));
+            helper.SetStatic("downloadStatus", 2);
+            EngineHost.Step(0.1f);
+            Assert.Equal(1, completed);
+            Assert.True(File.Exists(Path.Combine(Bundles("Android"), "level06scene")));
+            Assert.False(File.Exists(zip));
+            NoErrors();
+        }
+
+        [Fact]
+        public void DownloadScreenEnablesAndShowsTheBanner()
+        {
+            typeof(AdMob).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            EngineHost.OpenScene("DownloadScreen");
+            EngineHost.Frame();
+            GoogleMobileAds.Android.AndroidBannerClient banner = (GoogleMobileAds.Android.AndroidBannerClient)AdMob.GetInstance().BannerClient;
+            Assert.True(banner.IsCreated && banner.IsLoaded && banner.IsShown);
+        }
+    }
+}
