@@ -62,6 +62,8 @@ namespace GooseGame.Example
         /// <summary>The store and the level tree, initialized by the main screen; a scene opened first makes them too.</summary>
         static void EnsureInit()
         {
+            // The splash starts SceneManagerInit before any bundle load; a scene opened first starts it too.
+            if (SceneManagerInit.GetInstance() == null) Make("SceneManagerInit").AddComponent<DontDestroy>().gameObject.AddComponent<SceneManagerInit>();
             if (SoomlaStore.Initialized) return;
             GameObject init = Make("SoomlaInit");
             init.AddComponent<AppStoreInit>();

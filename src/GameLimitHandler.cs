@@ -224,6 +224,8 @@ public class GameLimitHandler : MonoBehaviour
                     int lastLimitTime = StoreInventory.GetItemBalance(AppStoreAssets.GOOSE_GAME_CLOCK);
                     gameLimitTime = GetTimeStamp() - limitElapseTime;
                     StoreInventory.GiveItem(AppStoreAssets.GOOSE_GAME_CLOCK, gameLimitTime - lastLimitTime);
+                    // The leftover seconds are elapsed ones; the countdown shows those left.
+                    limitElapseTime = addLimitDelay - limitElapseTime;
                 }
             }
 

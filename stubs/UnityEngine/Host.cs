@@ -34,7 +34,11 @@ namespace UnityEngine
         /// <summary>Clears every object, scene builder, setting and time, for a new run or test.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects) go.destroyed = true;
+            foreach (GameObject go in objects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects = new List<GameObject>();
             coroutines = new List<Coroutine>();
             invokes = new List<InvokeEntry>();
@@ -82,13 +86,13 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 inFixedUpdate = true;
                 RunStarts();
-                foreach (MonoBehaviour b in Behaviours()) Call(b, "FixedUpdate", null);
+                foreach (MonoBehaviour b in Behaviours()) if (Live(b)) Call(b, "FixedUpdate", null);
                 foreach (Component c in BuiltIns()) Guard(delegate { c.EngineFixedUpdate(Time.fixedDeltaTime); });
                 inFixedUpdate = false;
             }
 
             RunStarts();
-            foreach (MonoBehaviour b in Behaviours()) Call(b, "Update", null);
+            foreach (MonoBehaviour b in Behaviours()) if (Live(b)) Call(b, "Update", null);
             foreach (Component c in BuiltIns()) Guard(delegate { c.EngineUpdate(Time.deltaTime); });
             RunInvokes();
             foreach (Coroutine co in coroutines.ToArray())
@@ -123,6 +127,9 @@ namespace UnityEngine
             }
             return list;
         }
+
+        /// <summary>Still to be called in this pass: not disabled, deactivated or destroyed by a script called before it.</summary>
+        static bool Live(MonoBehaviour b) { return b.enabled && !b.destroyed && b.gameObject.activeInHierarchy; }
 
         static IEnumerable<Component> BuiltIns()
         {
