@@ -16,6 +16,7 @@ public class GooseHunter : MonoBehaviour {
 
     private bool didShootTarget = false;
     private int idlePlayCount = 0;
+    private bool isIdleLoopCounted = false;
 
     // Distance
     private float detectDistance = 24f;
@@ -47,14 +48,18 @@ public class GooseHunter : MonoBehaviour {
             if (info.IsName ("GooseHunter.Idle")) {
                 // 2 Shoot
                 float normalizeTime = (info.normalizedTime % 1f);
-                // This window can hold for several fixed steps in one loop, so idlePlayCount can
-                // rise more than once per loop and three counts may come sooner than three loops.
+                // This window holds for several fixed steps, so each loop is counted once.
                 if (normalizeTime >= 0.9f) {
-                    idlePlayCount ++;
-                    if (idlePlayCount >= 3) {
-                        isReady2Shoot = true;
-                        shootTime = Time.time;
+                    if (!isIdleLoopCounted) {
+                        isIdleLoopCounted = true;
+                        idlePlayCount ++;
+                        if (idlePlayCount >= 3) {
+                            isReady2Shoot = true;
+                            shootTime = Time.time;
+                        }
                     }
+                } else {
+                    isIdleLoopCounted = false;
                 }
             }
         }

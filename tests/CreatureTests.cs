@@ -372,7 +372,7 @@ namespace GooseGame.Tests
             Assert.True(eagleAt(-2f, 5f, "Agila.Grab", "fly"));
 
             // Hunter: stands within 24; a shot asked for before the gun is armed (the goose in the
-            // aim trigger, out of the 22 range) waits for it while the net gun follows its guide.
+            // aim trigger, out of the 22 range) waits three idle loops while the net gun follows its guide.
             GooseHunterController controller = Hunter(24.2f);
             GameObject hunter = controller.gooseHunter.gameObject, net = controller.gooseHunter.Net.gameObject;
             FixedStep();
@@ -384,6 +384,8 @@ namespace GooseGame.Tests
             EngineHost.Frame();
             Assert.False(net.activeSelf);
             Assert.Equal(new Vector3(19.2f, 6f, -1.6f), controller.gunNet.position);
+            EngineHost.Step(2f);
+            Assert.False(net.activeSelf, "the gun arms only after three idle loops");
             Until(() => net.activeSelf);
             NoErrors();
         }
