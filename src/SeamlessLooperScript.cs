@@ -60,6 +60,7 @@ public class SeamlessLooperScript : BaseControllerScript {
             {
                 // The end scene is a clone of the middle one with the same spacing.
                 endScene = Instantiate(middleScene[0]);
+                endScene.parent = transform;
 
                 middleIntervalFromStart = middleScene[0].position.x - startScene.position.x;
                 endIntervalFromMiddle = middleIntervalFromStart;

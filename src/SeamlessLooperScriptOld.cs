@@ -60,6 +60,7 @@ public class SeamlessLooperScriptOld : BaseControllerScript {
             if (loopLimit > 0)
             {
                 endScene = Instantiate(middleScene[0]);
+                endScene.parent = transform;
 
                 middleIntervalFromStart = middleScene[0].position.x - startScene.position.x;
                 endIntervalFromMiddle = middleIntervalFromStart;
