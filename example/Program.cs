@@ -54,7 +54,7 @@ namespace GooseGame.Example
                 case "press": Input.PressKey(Key(w[1])); EngineHost.Frame(); Input.ReleaseKey(Key(w[1])); EngineHost.Frame(); break;
                 case "hold": Input.PressKey(Key(w[1])); EngineHost.Frame(); break;
                 case "release": Input.ReleaseKey(Key(w[1])); EngineHost.Frame(); break;
-                case "click": Input.PressMouse(); EngineHost.Frame(); Input.ReleaseMouse(); break;
+                case "click": Input.PressMouse(); EngineHost.Frame(); break;
                 case "touch":
                     int finger = Input.TouchDown(new Vector2(float.Parse(w[1]), float.Parse(w[2])));
                     EngineHost.Step(w.Length > 3 ? float.Parse(w[3]) : EngineHost.frameTime);

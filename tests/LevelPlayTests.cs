@@ -124,7 +124,7 @@ namespace GooseGame.Tests
         {
             Fly("Level01");
             int finger = 0;
-            Assert.True(Rise(Input.PressMouse, Input.ReleaseMouse) > 3f);
+            Assert.True(Rise(Input.PressMouse) > 3f);
             Assert.True(Rise(() => EngineHost.MouseDown(goose)) > 3f);
             Assert.True(Rise(() => finger = Input.TouchDown(new Vector2(100f, 360f)), () => Input.TouchUp(finger)) > 3f);
             EngineHost.Step(2.5f);

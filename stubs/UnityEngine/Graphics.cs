@@ -66,7 +66,6 @@ namespace UnityEngine
     {
         public Shader shader;
         public Texture mainTexture;
-        public Color color = Color.white;
 
         public Material(Shader shader) { this.shader = shader; name = shader == null ? "Material" : shader.name; }
     }
@@ -115,7 +114,6 @@ namespace UnityEngine
         readonly HashSet<string> triggers = new HashSet<string>();
 
         public void SetTrigger(string name) { parameters[name] = true; triggers.Add(name); }
-        public void ResetTrigger(string name) { parameters[name] = false; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { bool v; return parameters.TryGetValue(name, out v) && v; }
 

@@ -561,18 +561,16 @@ namespace UnityEngine
     public static class Input
     {
         static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static bool mouseDown, mouseHeld;
+        static bool mouseDown;
         static List<Touch> touches = new List<Touch>();
         static int lastFinger;
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         public static bool GetButtonDown(string buttonName) { return buttonName == "Jump" && down.Contains(KeyCode.Space); }
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
@@ -581,8 +579,7 @@ namespace UnityEngine
 
         public static void PressKey(KeyCode key) { down.Add(key); held.Add(key); }
         public static void ReleaseKey(KeyCode key) { held.Remove(key); up.Add(key); }
-        public static void PressMouse() { mouseDown = true; mouseHeld = true; }
-        public static void ReleaseMouse() { mouseHeld = false; }
+        public static void PressMouse() { mouseDown = true; }
 
         /// <summary>A finger goes down (Began for one frame, then Stationary until lifted).</summary>
         public static int TouchDown(Vector2 position)
@@ -617,7 +614,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             held.Clear(); down.Clear(); up.Clear(); touches.Clear();
-            mouseDown = mouseHeld = false;
+            mouseDown = false;
         }
     }
 
@@ -652,7 +649,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { values[key] = value; }
         public static string GetString(string key) { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : string.Empty; }
         public static void SetString(string key, string value) { values[key] = value; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteAll() { values.Clear(); }
     }
 

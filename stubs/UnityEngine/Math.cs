@@ -25,7 +25,6 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 right { get { return new Vector3(1, 0, 0); } }
         public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
@@ -107,10 +106,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random generator = new System.Random();
-
-        /// <summary>The host may seed it so that a run repeats.</summary>
-        public static void InitState(int seed) { generator = new System.Random(seed); }
+        static readonly System.Random generator = new System.Random();
 
         /// <summary>The upper bound is exclusive, as the engine's int range is.</summary>
         public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }

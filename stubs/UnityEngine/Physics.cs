@@ -52,7 +52,6 @@ namespace UnityEngine
         public float mass = 1f;
         public float drag;
         public bool isKinematic;
-        public bool useGravity = true;
         public RigidbodyConstraints constraints = RigidbodyConstraints.None;
         Vector3 pendingAcceleration = Vector3.zero;
         Vector3 pendingVelocityChange = Vector3.zero;
@@ -78,7 +77,7 @@ namespace UnityEngine
                 pendingAcceleration = pendingVelocityChange = Vector3.zero;
                 return;
             }
-            Vector3 acceleration = pendingAcceleration + (useGravity ? Physics.gravity : Vector3.zero);
+            Vector3 acceleration = pendingAcceleration + Physics.gravity;
             velocity += acceleration * dt + pendingVelocityChange;
             velocity *= Mathf.Clamp01(1f - drag * dt);
             pendingAcceleration = pendingVelocityChange = Vector3.zero;
