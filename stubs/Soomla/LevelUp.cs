@@ -606,14 +606,9 @@ namespace Soomla.Levelup
     /// </summary>
     public class SocialLikeMission : Mission
     {
-        public Provider Provider { get; private set; }
-        public string PageName { get; private set; }
-
         public SocialLikeMission(string id, string name, List<Reward> rewards, Provider provider, string pageName)
             : base(id, name, rewards)
         {
-            Provider = provider;
-            PageName = pageName;
         }
     }
 
@@ -622,14 +617,9 @@ namespace Soomla.Levelup
     /// </summary>
     public class SocialStatusMission : Mission
     {
-        public Provider Provider { get; private set; }
-        public string Status { get; private set; }
-
         public SocialStatusMission(string id, string name, List<Reward> rewards, Provider provider, string status)
             : base(id, name, rewards)
         {
-            Provider = provider;
-            Status = status;
         }
     }
 
