@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -50,7 +51,7 @@ namespace GooseGame.Example
         {
             switch (w[0])
             {
-                case "wait": EngineHost.Step(float.Parse(w[1])); break;
+                case "wait": Wait(float.Parse(w[1])); break;
                 case "press": Input.PressKey(Key(w[1])); EngineHost.Frame(); Input.ReleaseKey(Key(w[1])); EngineHost.Frame(); break;
                 case "hold": Input.PressKey(Key(w[1])); EngineHost.Frame(); break;
                 case "release": Input.ReleaseKey(Key(w[1])); EngineHost.Frame(); break;
@@ -76,6 +77,16 @@ namespace GooseGame.Example
                 case "anim": Find(w[1]).GetComponent<Animator>().Play(w[2]); break;
                 case "screen": PrintScreen(); break;
                 default: Console.WriteLine(Help); break;
+            }
+        }
+
+        /// <summary>Runs frames for simulated seconds, letting a little real time pass between them for downloads.</summary>
+        static void Wait(float seconds)
+        {
+            for (float t = 0f; t < seconds; t += EngineHost.frameTime)
+            {
+                EngineHost.Frame();
+                Thread.Sleep(2);
             }
         }
 

@@ -21,6 +21,20 @@ namespace GooseGame.Tests
             server.Start();
         }
 
+        /// <summary>
+        /// Runs frames until the download's bytes have come in over loopback (real I/O, so real
+        /// time passes between frames), then for the given simulated seconds.
+        /// </summary>
+        static void Download(System.Func<bool> received, float seconds)
+        {
+            for (int i = 0; i < 400 && !received(); i++)
+            {
+                EngineHost.Frame();
+                System.Threading.Thread.Sleep(5);
+            }
+            EngineHost.Step(seconds);
+        }
+
         /// <summary>The request line the game's client logged.</summary>
         static void Requested(string url) { Assert.Contains("GET " + url + " HTTP/1.1", string.Join("\n", Debug.messages)); }
 
@@ -120,7 +134,7 @@ namespace GooseGame.Tests
             StartServer();
             Route(host, SceneManager.LoadLevel("Level08"));
             AssetBundleLoader loader = Find("AssetBundleLoader").GetComponent<AssetBundleLoader>();
-            EngineHost.Step(0.5f);
+            Download(() => loader.progressText.text.EndsWith("(100%)"), 0.1f);
             Assert.Equal("Downloading additional assets...12mb/12mb (100%)", loader.progressText.text);
             Assert.Equal(0, PlayerPrefs.GetInt("winter.isDownloaded_R2"));
             Assert.True(loader.downloadingIndicator.activeSelf, "unzip waits 2 s");
@@ -148,7 +162,7 @@ namespace GooseGame.Tests
             StartServer();
             loader.RetryLoad();
             Assert.False(loader.failedRetryIndicator.activeSelf);
-            EngineHost.Step(0.5f);
+            Download(() => loader.progressText.text.EndsWith("(100%)"), 0.1f);
             Assert.Contains("5mb/5mb (100%)", loader.progressText.text);
             EngineHost.Step(2.1f);
             Assert.Equal("Level08", Application.loadedLevelName);
@@ -179,7 +193,7 @@ namespace GooseGame.Tests
             ios.OnDownloadProgress += delegate (int p) { last = p; };
             ios.OnDownloadCompleted += delegate { done = true; };
             ios.DownloadLevel(go.AddComponent<DownloadManagerBase>().GetBatchDownloadUrl("forest"));
-            EngineHost.Step(0.5f);
+            Download(() => done, 0f);
             Assert.True(done && last == 100);
             Assert.True(File.Exists(Path.Combine(Bundles("iOS"), "level01scene")));
             Assert.False(File.Exists(Path.Combine(DataPath, "mommygoose.ios.forest.zip")));
