@@ -34,12 +34,7 @@ namespace UnityEngine
         /// <summary>Clears every object, scene builder, setting and time, for a new run or test.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects)
-            {
-                go.destroyed = true;
-                foreach (Component c in go.components) c.destroyed = true;
-            }
-            objects = new List<GameObject>();
+            DestroyRoots(false);
             coroutines = new List<Coroutine>();
             invokes = new List<InvokeEntry>();
             destroys = new List<KeyValuePair<Object, float>>();
@@ -64,7 +59,7 @@ namespace UnityEngine
         /// <summary>Opens a scene at once, as the engine does with the first scene of a build.</summary>
         public static void OpenScene(string name)
         {
-            loads.Add(new PendingLoad { name = name, operation = new AsyncOperation() });
+            QueueLoad(name, false);
             RunLoads();
         }
 
@@ -86,14 +81,16 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 inFixedUpdate = true;
                 RunStarts();
-                foreach (MonoBehaviour b in Behaviours()) if (Live(b)) Call(b, "FixedUpdate", null);
-                foreach (Component c in BuiltIns()) Guard(delegate { c.EngineFixedUpdate(Time.fixedDeltaTime); });
+                List<Component> fixedPass = ActiveComponents();
+                foreach (Component c in fixedPass) if (IsScript(c)) Call((MonoBehaviour)c, "FixedUpdate", null);
+                foreach (Component c in fixedPass) if (IsBuiltIn(c)) Guard(delegate { c.EngineFixedUpdate(Time.fixedDeltaTime); });
                 inFixedUpdate = false;
             }
 
             RunStarts();
-            foreach (MonoBehaviour b in Behaviours()) if (Live(b)) Call(b, "Update", null);
-            foreach (Component c in BuiltIns()) Guard(delegate { c.EngineUpdate(Time.deltaTime); });
+            List<Component> pass = ActiveComponents();
+            foreach (Component c in pass) if (IsScript(c)) Call((MonoBehaviour)c, "Update", null);
+            foreach (Component c in pass) if (IsBuiltIn(c)) Guard(delegate { c.EngineUpdate(Time.deltaTime); });
             RunInvokes();
             foreach (Coroutine co in coroutines.ToArray())
             {
@@ -113,37 +110,20 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) { objects.Add(go); }
 
-        static IEnumerable<MonoBehaviour> Behaviours()
-        {
-            List<MonoBehaviour> list = new List<MonoBehaviour>();
-            foreach (GameObject go in objects)
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                {
-                    MonoBehaviour b = c as MonoBehaviour;
-                    if (b != null && b.enabled && b.started && !b.destroyed) list.Add(b);
-                }
-            }
-            return list;
-        }
-
-        /// <summary>Still to be called in this pass: not disabled, deactivated or destroyed by a script called before it.</summary>
-        static bool Live(MonoBehaviour b) { return b.enabled && !b.destroyed && b.gameObject.activeInHierarchy; }
-
-        static IEnumerable<Component> BuiltIns()
+        /// <summary>The components of the objects active in the hierarchy, taken before a pass.</summary>
+        static List<Component> ActiveComponents()
         {
             List<Component> list = new List<Component>();
-            foreach (GameObject go in objects)
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                {
-                    if (!(c is MonoBehaviour) && !c.destroyed) list.Add(c);
-                }
-            }
+            foreach (GameObject go in ActiveObjects()) list.AddRange(go.components);
             return list;
         }
+
+        /// <summary>Still to be called: not disabled, deactivated or destroyed by a script called before it.</summary>
+        static bool Live(MonoBehaviour b) { return b.enabled && !b.destroyed && b.gameObject.activeInHierarchy; }
+
+        static bool IsScript(Component c) { MonoBehaviour b = c as MonoBehaviour; return b != null && b.started && Live(b); }
+
+        static bool IsBuiltIn(Component c) { return !(c is MonoBehaviour) && !c.destroyed; }
 
         static void RunStarts()
         {
@@ -153,7 +133,7 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToArray())
                 {
                     MonoBehaviour b = c as MonoBehaviour;
-                    if (b == null || b.started || !b.enabled || b.destroyed || !b.awoken) continue;
+                    if (b == null || b.started || !b.awoken || !Live(b)) continue;
                     b.started = true;
                     object result = Call(b, "Start", null);
                     if (result is IEnumerator) StartCoroutine(b, (IEnumerator)result);
@@ -164,11 +144,7 @@ namespace UnityEngine
         internal static void ComponentAdded(Component c)
         {
             MonoBehaviour b = c as MonoBehaviour;
-            if (b != null && c.gameObject.activeInHierarchy)
-            {
-                b.awoken = true;
-                Call(b, "Awake", null);
-            }
+            if (b != null && c.gameObject.activeInHierarchy) Awaken(b);
         }
 
         /// <summary>Wakes scripts whose object became active; stops coroutines of objects that did not.</summary>
@@ -193,13 +169,15 @@ namespace UnityEngine
             foreach (Component c in t.gameObject.components.ToArray())
             {
                 MonoBehaviour b = c as MonoBehaviour;
-                if (b != null && !b.awoken && !b.destroyed)
-                {
-                    b.awoken = true;
-                    Call(b, "Awake", null);
-                }
+                if (b != null && !b.awoken && !b.destroyed) Awaken(b);
             }
             foreach (Transform child in t.children.ToArray()) Wake(child);
+        }
+
+        static void Awaken(MonoBehaviour b)
+        {
+            b.awoken = true;
+            Call(b, "Awake", null);
         }
 
         /// <summary>Calls a script's message (private ones too, in base classes as well) and returns its result.</summary>
@@ -275,11 +253,11 @@ namespace UnityEngine
 
         static void Send(GameObject go, string message, object arg)
         {
-            if (go == null || !go.activeInHierarchy) return;
+            if (go == null) return;
             foreach (Component c in go.components.ToArray())
             {
                 MonoBehaviour b = c as MonoBehaviour;
-                if (b != null && b.enabled && b.awoken && !b.destroyed) Call(b, message, arg == null ? null : new object[] { arg });
+                if (b != null && b.awoken && Live(b)) Call(b, message, arg == null ? null : new object[] { arg });
             }
         }
 
@@ -372,10 +350,7 @@ namespace UnityEngine
                 }
                 if (!load.additive)
                 {
-                    foreach (GameObject go in objects.ToArray())
-                    {
-                        if (go.transform.parent == null && !go.keptOnLoad) DestroyNow(go);
-                    }
+                    DestroyRoots(true);
                     Application.loadedLevelName = load.name;
                 }
                 Guard(builder);
@@ -404,6 +379,15 @@ namespace UnityEngine
                     c.destroyed = true;
                     if (c.gameObject != null) c.gameObject.components.Remove(c);
                 }
+            }
+        }
+
+        /// <summary>Destroys every object, or with keepKept those not kept by DontDestroyOnLoad.</summary>
+        static void DestroyRoots(bool keepKept)
+        {
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (go.transform.parent == null && !(keepKept && go.keptOnLoad)) DestroyNow(go);
             }
         }
 
