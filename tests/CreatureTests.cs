@@ -20,9 +20,6 @@ namespace GooseGame.Tests
         public CreatureTests()
         {
             Downloaded("forest");
-            GameObject host = new GameObject("Host");
-            Object.DontDestroyOnLoad(host);
-            host.AddComponent<SceneManagerInit>();
             EngineHost.OpenScene("Level01");
             EngineHost.Step(0.2f);
             goose = Find("Goose");

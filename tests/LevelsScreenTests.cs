@@ -9,16 +9,10 @@ namespace GooseGame.Tests
     {
         const string Tokens = "mommygoose.token_count", Clock = "mommygoose.time_limit";
 
-        /// <summary>The levels screen, by default after its first once-a-second tick; first: downloaded levels and the bundle loader's set-up (the splash's part).</summary>
+        /// <summary>The levels screen, by default after its first once-a-second tick; first: with the levels downloaded.</summary>
         static LevelsScreenUIHandler Open(bool first = false, float seconds = 1.1f)
         {
-            if (first)
-            {
-                Downloaded("forest");
-                GameObject host = new GameObject("Host");
-                Object.DontDestroyOnLoad(host);
-                host.AddComponent<SceneManagerInit>();
-            }
+            if (first) Downloaded("forest");
             EngineHost.OpenScene("LevelScreen");
             EngineHost.Step(seconds);
             return Find("LevelsScreen").GetComponent<LevelsScreenUIHandler>();
