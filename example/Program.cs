@@ -16,7 +16,7 @@ namespace GooseGame.Example
     public static class Program
     {
         const string Help = "commands: wait <seconds> | press <key> | hold <key> | release <key> | click | touch <x> <y> [seconds] |\n" +
-            "  button <object> <Component.Method> [int arg] | open <scene> | collide <object> [Enter|Stay|Exit] |\n" +
+            "  button <object> <Component.Method> [int | object] | open <scene> | collide <object> [Enter|Stay|Exit] |\n" +
             "  trigger <object> [Enter|Stay|Exit] | anim <object> <state> | screen | help";
 
         public static int Main(string[] args)
@@ -52,7 +52,10 @@ namespace GooseGame.Example
             switch (w[0])
             {
                 case "wait": Wait(float.Parse(w[1])); break;
-                case "press": Input.PressKey(Key(w[1])); EngineHost.Frame(); Input.ReleaseKey(Key(w[1])); EngineHost.Frame(); break;
+                case "press":
+                    // The frames after the release take in a fixed step, so a flap is applied before the next command.
+                    Input.PressKey(Key(w[1])); EngineHost.Frame(); Input.ReleaseKey(Key(w[1])); Wait(Time.fixedDeltaTime);
+                    break;
                 case "hold": Input.PressKey(Key(w[1])); EngineHost.Frame(); break;
                 case "release": Input.ReleaseKey(Key(w[1])); EngineHost.Frame(); break;
                 case "click": Input.PressMouse(); EngineHost.Frame(); break;
@@ -106,16 +109,34 @@ namespace GooseGame.Example
             foreach (Component c in go.GetComponents<Component>())
             {
                 if (c.GetType().Name != parts[0]) continue;
-                MethodInfo m = c.GetType().GetMethod(parts[1], arg == null ? Type.EmptyTypes : new[] { typeof(int) });
-                m.Invoke(c, arg == null ? null : new object[] { int.Parse(arg) });
+                MethodInfo m = Array.Find(c.GetType().GetMethods(), delegate (MethodInfo mi) { return mi.Name == parts[1] && mi.GetParameters().Length == (arg == null ? 0 : 1); });
+                m.Invoke(c, arg == null ? null : new object[] { Argument(m.GetParameters()[0].ParameterType, arg) });
                 return;
             }
             throw new ArgumentException(go.name + " has no " + parts[0]);
         }
 
-        /// <summary>What the screen shows: the open menus and the active texts.</summary>
+        /// <summary>An int, or the component of that type on the object so named, active or not, as a wired button passes it.</summary>
+        static object Argument(Type type, string arg)
+        {
+            if (type == typeof(int)) return int.Parse(arg);
+            foreach (GameObject go in EngineHost.Objects())
+            {
+                if (go.name != arg) continue;
+                foreach (Component c in go.GetComponents<Component>()) if (type.IsInstanceOfType(c)) return c;
+            }
+            throw new ArgumentException("no object named " + arg + " with a " + type.Name);
+        }
+
+        /// <summary>What the screen shows: the goose, the open menus and the active texts.</summary>
         static void PrintScreen()
         {
+            GameObject goose = GameObject.FindGameObjectWithTag("Player");
+            if (goose != null)
+            {
+                Rigidbody body = goose.GetComponent<Rigidbody>();
+                Console.WriteLine("[goose] position " + goose.transform.position + (body == null ? string.Empty : " velocity " + body.velocity));
+            }
             foreach (GameObject go in EngineHost.ActiveObjects())
             {
                 Menu menu = go.GetComponent<Menu>();

@@ -103,7 +103,8 @@ namespace UnityEngine
             frameCount++;
         }
 
-        internal static IEnumerable<GameObject> Objects() { return objects.ToArray(); }
+        /// <summary>The objects made and not destroyed, active or not.</summary>
+        public static IEnumerable<GameObject> Objects() { return objects.ToArray(); }
 
         /// <summary>The objects active in the hierarchy, in the order they were made.</summary>
         public static List<GameObject> ActiveObjects() { return objects.FindAll(delegate (GameObject go) { return go.activeInHierarchy; }); }
