@@ -26,10 +26,9 @@ public class SceneCollisionIndicator : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        if(!bumpPusher)
+        if(!bumpPusher && targetPlayer.GetBumpCollider())
         {
-            // Retries every frame until the body is found; this throws if GetBumpCollider returns
-            // null.
+            // Retries every frame until the player has its bump collider.
             bumpPusher = targetPlayer.GetBumpCollider().GetComponent<Rigidbody>();
         }
 

@@ -317,6 +317,18 @@ namespace GooseGame.Tests
             EngineHost.Step(10f);
             Assert.InRange(balloon.transform.position.x, 50f, 70f);
             Assert.InRange(balloon.transform.position.y, 8f, 30f);
+
+            // A player whose controller has not started has no bump collider: the indicator still goes off.
+            goose.tag = "Untagged";
+            GameObject player = Make("Player2", 3f, 4f), stone = Make("Stone", 3f, 4f), lamp = Make("Lamp", 3f, 5f, stone, false);
+            player.tag = "Player";
+            player.AddComponent<PlayerControllerScript>().enabled = false;
+            stone.AddComponent<SceneCollisionIndicator>().indicator = lamp;
+            EngineHost.Frame();
+            EngineHost.Collide(player, stone, "Enter", new Vector3(3f, 4f, 0f));
+            Assert.True(lamp.activeSelf);
+            EngineHost.Step(0.35f);
+            Assert.False(lamp.activeSelf);
             NoErrors();
         }
         [Fact]
