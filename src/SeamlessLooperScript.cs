@@ -256,15 +256,14 @@ public class SeamlessLooperScript : BaseControllerScript {
 
         if (!isEndOffsetAdded)
         {
-            // The first change puts the end one full interval past the last middle scene. Later
-            // changes use only distanceIntervalOffset.
+            // Each change puts the end one full interval past the last middle scene.
             endScene.localPosition = new Vector3(lastMidScene.localPosition.x + middleIntervalFromStart + distanceIntervalOffset, lastMidScene.localPosition.y, lastMidScene.localPosition.z);
 
             isEndOffsetAdded = true;
         }
         else
         {
-            endScene.localPosition = new Vector3(lastMidScene.localPosition.x + distanceIntervalOffset, lastMidScene.localPosition.y, lastMidScene.localPosition.z);
+            endScene.localPosition = new Vector3(lastMidScene.localPosition.x + middleIntervalFromStart + distanceIntervalOffset, lastMidScene.localPosition.y, lastMidScene.localPosition.z);
         }
 
         return isChanged;

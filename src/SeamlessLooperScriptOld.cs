@@ -152,8 +152,14 @@ public class SeamlessLooperScriptOld : BaseControllerScript {
     
     public bool changeScene(GameObject refScene, GameObject refTrigger) 
     {
+        // A loop limit below 2 leaves fewer than the three middle scenes that looping moves.
+        if (middleScene.Count < 3)
+        {
+            return false;
+        }
+
         triggerCount += 1;
-        // IndexOf returns -1 for an unknown scene. No branch matches, so only the end scene moves.
+        // IndexOf returns -1 for an unknown scene. No branch matches, so no scene moves.
         int index = middleScene.IndexOf(refScene.transform);
 
         DebugHelpers.Log("Scene index: " + index);
@@ -203,8 +209,7 @@ public class SeamlessLooperScriptOld : BaseControllerScript {
             changeCount += 1;
         }
 
-        // The first change adds a full interval to the end scene's position. Later changes add
-        // only distanceIntervalOffset.
+        // Each change puts the end one full interval past the last middle scene.
         if (!isEndOffsetAdded)
         {
             endScene.localPosition = new Vector3(lastMidScene.localPosition.x + middleIntervalFromStart + distanceIntervalOffset, lastMidScene.localPosition.y, lastMidScene.localPosition.z);
@@ -213,7 +218,7 @@ public class SeamlessLooperScriptOld : BaseControllerScript {
         }
         else
         {
-            endScene.localPosition = new Vector3(lastMidScene.localPosition.x + distanceIntervalOffset, lastMidScene.localPosition.y, lastMidScene.localPosition.z);
+            endScene.localPosition = new Vector3(lastMidScene.localPosition.x + middleIntervalFromStart + distanceIntervalOffset, lastMidScene.localPosition.y, lastMidScene.localPosition.z);
         }
 
         return isChanged;

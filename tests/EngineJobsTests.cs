@@ -72,6 +72,8 @@ namespace GooseGame.Tests
             Assert.Equal(new[] { 160f, 200f, 240f }, Xs(middle));
             Assert.Equal(new[] { true, true, false }, Shown(middle));
             Assert.Equal("Trees4 Trees1 Trees2 | Trees3", trees());
+            // The end stays one interval past the last middle scene, and the next strip follows it.
+            Assert.Equal(280f, forest.getEndScene().position.x);
             Assert.Equal(forest.getEndScene().position.x + 10f, winter.transform.position.x);
             NoErrors();
         }
@@ -132,6 +134,8 @@ namespace GooseGame.Tests
         {
             GameObject goose = Goose();
             SeamlessLooperScriptOld old = Strip<SeamlessLooperScriptOld>("Old", null, 3);
+            // Below a limit of 2 there is nothing to loop: passing the trigger moves nothing.
+            SeamlessLooperScriptOld none = Strip<SeamlessLooperScriptOld>("None", null, 0), one = Strip<SeamlessLooperScriptOld>("One", null, 1);
             EngineHost.Frame();
             Transform[] s = old.getLoadedScenes();
             // Its trigger is scene 0's: passing it hides the start; the copies' triggers have no listener.
@@ -140,7 +144,9 @@ namespace GooseGame.Tests
             Assert.True(old.changeScene(s[1].gameObject, null) && old.changeScene(s[2].gameObject, null));
             Assert.Equal(new[] { 160f, 200f, 120f }, Xs(s));
             Assert.False(old.changeScene(goose, null));
-            Assert.Equal(200f, old.getEndScene().position.x);
+            Assert.Equal(240f, old.getEndScene().position.x);
+            Assert.False(none.changeScene(none.getLoadedScenes()[0].gameObject, null));
+            Assert.Equal(new[] { 40f, 80f, 120f }, Xs(one.getLoadedScenes().Append(one.getEndScene())));
             NoErrors();
         }
 
