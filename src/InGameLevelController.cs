@@ -336,8 +336,8 @@ public class InGameLevelController : MonoBehaviour {
 	}
 
 	private void ShowFinishLine() {
-		// The end scene is shifted 60 units right for each other scene whose x lies within 60 of
-		// it, so it does not overlap one.
+		// The end scene is shifted right in steps of 60 units while another scene's x lies within
+		// 60 of it, so it does not overlap one.
 		float moveXAmount = 60f;
 
 		endScene.SetActive (true);
@@ -351,7 +351,7 @@ public class InGameLevelController : MonoBehaviour {
 				float leftX = currScenePosition.x - moveXAmount;
 				float rightX = currScenePosition.x + moveXAmount;
 
-				if (endScenePosition.x >= leftX && endScenePosition.x <= rightX) {
+				while (endScenePosition.x >= leftX && endScenePosition.x <= rightX) {
 					endScenePosition.x += moveXAmount;
 					endScene.transform.position = endScenePosition;
 				}
