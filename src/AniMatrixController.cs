@@ -23,14 +23,16 @@ public class AniMatrixController : AniMatrixBehaviour
             animator = transform.GetChild(0).gameObject.GetComponent<Animator>();
         }
 
-        // Presets not waiting for a trigger start now; the rest start only when Trigger or an
-        // IncreaseBy/DecreaseBy call fires them.
+        // OnValidate runs only in the editor, so each preset is subscribed here too. Presets not
+        // waiting for a trigger start once their time to start has passed; the rest start only when
+        // Trigger or an IncreaseBy/DecreaseBy call fires them.
         foreach (SPEED_T _preset in generalSpeedPresets)
         {
-            if(!_preset.applyOnTrigger)
-            {
-                _preset.Trigger ();
-            }
+            _preset.OnPresetPlayStart -= _OnPresetPlayStart;
+            _preset.OnPresetPlayEnd -= _OnPresetPlayEnd;
+
+            _preset.OnPresetPlayStart += _OnPresetPlayStart;
+            _preset.OnPresetPlayEnd += _OnPresetPlayEnd;
         }
 
         timeStart = Time.time;
@@ -326,7 +328,7 @@ public class AniMatrixController : AniMatrixBehaviour
             {
                 if (triggered) {
                     // check if time of duration has elapsed, 0 means always.
-                    if (Time.time - triggerTime >= duration) {
+                    if (duration != 0 && Time.time - triggerTime >= duration) {
                         triggered = false;
 
                         _OnEndEvent ();
@@ -358,7 +360,7 @@ public class AniMatrixController : AniMatrixBehaviour
                 if(noTriggerTime > 0) {
                     if (triggered) {
                         // check if time of duration has elapsed, 0 means always.
-                        if (Time.time - noTriggerTime >= duration) {
+                        if (duration != 0 && Time.time - noTriggerTime >= duration) {
                             triggered = false;
 
                             _OnEndEvent ();
@@ -371,8 +373,8 @@ public class AniMatrixController : AniMatrixBehaviour
                 }
             }
             
-            // duration 0 keeps the preset applied permanently, even after triggered is cleared.
-            return triggered || duration == 0;
+            // duration 0 keeps triggered set once the preset has started, so it stays applied.
+            return triggered;
         }
 
         /// <summary>

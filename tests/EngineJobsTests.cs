@@ -236,6 +236,35 @@ namespace GooseGame.Tests
             NoErrors();
         }
 
+        [Fact]
+        public void PresetsWaitForTheirStartOrTriggerReportToTheControllerAndDurationZeroLasts()
+        {
+            Animator anim = Go("Bear").AddComponent<Animator>();
+            Ani ani = anim.gameObject.AddComponent<Ani>();
+            ani.stateSpeedOptions = new List<Ani.STATE_T>();
+            Ani.SPEED_T late = Preset("Late", 100f), held = Preset("Held", 50f, true);
+            late.timeToStart = 1f;
+            late.duration = 2;
+            ani.generalSpeedPresets = new List<Ani.SPEED_T> { late, held };
+            List<string> events = new List<string>();
+            ani.OnPresetPlayStart += name => events.Add(name + " start");
+            ani.OnPresetPlayEnd += name => events.Add(name + " end");
+            anim.Play("Run");
+            EngineHost.Step(0.5f);
+            // Neither the preset waiting 1 s nor the untriggered one of duration 0 applies yet.
+            Assert.Equal(1f, anim.speed, 3);
+            EngineHost.Step(1f);
+            Assert.Equal(2f, anim.speed, 3);
+            held.Trigger();
+            EngineHost.Step(1f);
+            Assert.Equal(3f, anim.speed, 3);
+            EngineHost.Step(2f);
+            // Late ends after its 2 s; Held, of duration 0, stays on with no end.
+            Assert.Equal(1.5f, anim.speed, 3);
+            Assert.Equal(new[] { "Late start", "Held start", "Late end" }, events);
+            NoErrors();
+        }
+
         // J14 sound
 
         static AudioClip Clip(float seconds) => AudioClip.Create("clip", (int)(44100 * seconds), 1, 44100, false);
