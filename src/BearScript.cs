@@ -244,11 +244,11 @@ public class BearScript : AniMatrixBehaviour {
 			vPlayer.x -= 1;
 		}
 
-		// The aim point is a scaled world position, not an offset from the bear: with the player
-		// at (10, 0, 0) it is (5, 12.5, 0).
-		Vector3 aimTo = new Vector3(vPlayer.x, vPlayer.y + 25, vPlayer.z) * .5f;
+		// The aim point is scaled from the bear toward a point above the player: with the bear at
+		// (20, 4, 0) and the player at (10, 0, 0) it is (15, 14.5, 0).
+		Vector3 aimTo = transform.position + (new Vector3(vPlayer.x, vPlayer.y + 25, vPlayer.z) - transform.position) * .5f;
 		if (objType == 2) {
-			Vector3 xDest = new Vector3(vPlayer.x, vPlayer.y + 65, vPlayer.z) * .6f;
+			Vector3 xDest = transform.position + (new Vector3(vPlayer.x, vPlayer.y + 65, vPlayer.z) - transform.position) * .6f;
 			aimTo = new Vector3(xDest.x, xDest.y, xDest.z);
 			throwForce = 8;
 		}

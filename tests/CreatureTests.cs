@@ -124,6 +124,23 @@ namespace GooseGame.Tests
         }
 
         [Fact]
+        public void BearFarFromTheOriginThrowsUpTowardTheGoose()
+        {
+            goose.transform.position = new Vector3(-200f, 4f, 0f);
+            BearScript bear = Bear(-190f);
+            Animator anim = bear.GetComponent<Animator>();
+            FixedStep();
+            anim.Play("Bear.Idle");
+            FixedStep();
+            anim.Play("Bear.PulotHaboy");
+            Until(() => GameObject.Find("Throwable(Clone)") != null);
+            EngineHost.Frame();
+            Vector3 v = Find("Throwable(Clone)").GetComponent<Rigidbody>().velocity;
+            Assert.True(v.x < 0f && v.y > 0f, "thrown up toward the goose, not " + v);
+            NoErrors();
+        }
+
+        [Fact]
         public void EagleShowsAtTheTriggerHeightGrabsTheGooseAndTheRetryFollows()
         {
             GameObject path = Make("EaglePath", 0f, 0f, null, false);
