@@ -41,7 +41,7 @@ public class AirBallonScript : MonoBehaviour
 
 	private void Update () 
 	{
-		int rand = Random.Range(0 , 4);
+		int rand = Random.Range(0 , 5);
 		// A new delay is drawn every frame, so retargeting comes after an irregular wait.
 		// delayTime starts at zero.
 		if(Time.time - delayTime >= randDelayTimes[rand])
@@ -49,10 +49,10 @@ public class AirBallonScript : MonoBehaviour
 			newPosition = transform.position;
 			delayTime = Time.time;
 
-			rand = Random.Range(0 , 4);
+			rand = Random.Range(0 , 5);
 			newPositionX = randXPos[rand];
 
-			rand = Random.Range(0 , 4);
+			rand = Random.Range(0 , 5);
 			newPositionY = randYPos[rand];
 
 			stepX = 0;

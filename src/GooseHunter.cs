@@ -32,13 +32,15 @@ public class GooseHunter : MonoBehaviour {
 
     void Start () {
         try {
-            // The try swallows a missing Net, Animator holder or Player tag, leaving anim or
-            // targetPlayer null, so FixedUpdate would then throw every step.
             Net.OnNetShootEnded += new NetShootScript.OnNetEvent(OnNetShootEnded);
             anim = GetComponent<Animator> ();
             
             targetPlayer = GameObject.FindGameObjectWithTag ("Player").GetComponent<PlayerControllerScript> ();
         } catch (System.NullReferenceException) {
+            // A missing Net or Player tag leaves anim or targetPlayer null: the hunter stops
+            // instead of throwing every step, and the error is reported.
+            enabled = false;
+            throw;
         }
     }
     

@@ -30,12 +30,11 @@ public class SeamlessTrigger2Script : MonoBehaviour
         if(isOk2Trigger && !isTriggered)
         {
             isTriggered = true;
-            try
+            // With no subscribers the event is null.
+            if (OnLoopTriggered != null)
             {
-                // With no subscribers the event is null; the catch makes that case a no-op.
                 OnLoopTriggered(this.gameObject.transform);
             }
-            catch (System.NullReferenceException ex) { }
 
         }
         
