@@ -295,16 +295,18 @@ namespace GooseGame.Tests
         public void J10_ShieldBlocksLifeLossThenFadesAndHidesAndTheRadarShowsTheEggGuideFor120s()
         {
             Fly("Level01");
+            goose.GetComponent<PlayerControllerScript>().gooseShield.CreateInstance(1);   // a clone shows, fades and hides with it
             ui.UseShield();
             EngineHost.Frame();
             Assert.Equal(0, Held(AppStoreAssets.GOOSE_SHIELD_UPGRADE));
             SpriteRenderer shield = Find("Shield").GetComponent<SpriteRenderer>();
+            SpriteRenderer clone = Find("Shield(Clone)").GetComponent<SpriteRenderer>();
             Hit("Rock1");
             Assert.Equal("3", Shown("LifeText"));
             EngineHost.Step(10f);
-            Assert.True(shield.color.a < 1f);
+            Assert.True(shield.color.a < 1f && clone.color.a < 1f);
             EngineHost.Step(5.1f);
-            Assert.False(Active("Shield"));
+            Assert.False(Active("Shield") || Active("Shield(Clone)"));
             Hit("Rock2");
             Assert.Equal("2", Shown("LifeText"));
 
