@@ -86,11 +86,11 @@ public class CameraScript : MonoBehaviour
 			newHeight = Mathf.Clamp (newHeight, newHeightC_min, newHeightC_max);
 		}
 
-		// A hard floor that applies even while following.
-		if (newHeight < heightClampMin) {			
+		// A hard floor while following; when not following, the eased limits above apply.
+		if (followCamera && newHeight < heightClampMin) {			
 			newHeight = heightClampMin;
 		}
-		if (newHeight < heightClampMin) {
+		if (followCamera && newHeight < heightClampMin) {
 			newHeight = heightClampMin;
 		}
 
