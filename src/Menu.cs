@@ -8,6 +8,7 @@ public class Menu : MonoBehaviour {
 	private CanvasGroup _canvasGroup;
 	private Menu _parentMenu;
 	private bool isOpen;
+	private IEnumerator disableRoutine;
 
 	/// <summary>
 	/// Waits 5 seconds of real time, so a paused time scale does not stall it, then hides the menu
@@ -29,7 +30,12 @@ public class Menu : MonoBehaviour {
 
 	public void DisableMenu() {
 		try {
-			StartCoroutine(DisableWaitForRealSeconds());
+			// A new close restarts the wait, so an earlier close's timer cannot cut this one short.
+			if (disableRoutine != null) {
+				StopCoroutine(disableRoutine);
+			}
+			disableRoutine = DisableWaitForRealSeconds();
+			StartCoroutine(disableRoutine);
 		}catch(UnityException) {
 		}
 	}
