@@ -25,11 +25,9 @@ public class MenuManager : MonoBehaviour {
 
 	public void ShowMenu(Menu menu) {
 
-		// With no subscribers, invoking the event throws NullReferenceException, which this catch
-		// swallows.
-		try {
+		// Raised only when it has subscribers, so an error in one of them is not hidden.
+		if (OnShowMenu != null) {
 			OnShowMenu(menu);
-		}catch(System.NullReferenceException) {
 		}
 
 		if (CurrentMenu != null && CurrentMenu.gameObject != null && CurrentMenu.IsOpen) {
@@ -70,9 +68,8 @@ public class MenuManager : MonoBehaviour {
 	}
 	
 	public void ExitMenu() {
-		try {
+		if (OnHideMenu != null) {
 			OnHideMenu(CurrentMenu);
-		}catch(System.NullReferenceException) {
 		}
 
 		if (CurrentMenu != null) {
