@@ -32,8 +32,8 @@ public class EggGuideHandler : MonoBehaviour {
 				Physics.Raycast(ray.origin, target - ray.origin, out hit);
 
 				// If something lies between goose and egg, the pointer moves to the hit point
-				// instead.
-				if(hit.collider != null) {
+				// instead; the egg itself and hits past it do not count.
+				if(hit.collider != null && hit.collider.transform != targetEgg && Vector3.Distance (origin, hit.point) < Vector3.Distance (origin, target)) {
 					viewportPoint = Camera.main.WorldToViewportPoint (hit.point);
 					viewportPointLocal = new Vector3 (viewportPoint.x, viewportPoint.y, 0);
 				}
