@@ -89,8 +89,7 @@ public class PlayerControllerScript : BaseControllerScript {
     void Start () {
 
         try {
-            // Without a level controller, gameController stays null; life loss and retry check it,
-            // but sound, pickups and the finish line call it directly.
+            // Without a level controller, gameController stays null; every use checks it.
             gameController = GameObject.Find ("InGameLevelController").GetComponent<InGameLevelController> ();
         } catch (System.NullReferenceException) {}
         
@@ -177,7 +176,7 @@ public class PlayerControllerScript : BaseControllerScript {
                     } else {
                         if (isDoubleTap) {
                             if (smallScreen) {
-                                finalThrust = thrust * 0.7f;
+                                finalThrust = thrust * 0.9f;
                             } else {
                                 finalThrust = thrust * 1.3f;
                             }
@@ -193,9 +192,11 @@ public class PlayerControllerScript : BaseControllerScript {
                     }
                     
                     Vector3 upVelocity = transform.up * finalThrust;
-                    // Adds the current vertical velocity into the acceleration, so an already
-                    // rising goose is pushed up harder.
-                    upVelocity.y += rb.velocity.y;
+                    // Adds the current upward velocity into the acceleration, so an already
+                    // rising goose is pushed up harder; a falling one gets the plain flap.
+                    if (rb.velocity.y > 0) {
+                        upVelocity.y += rb.velocity.y;
+                    }
                     rb.AddForce (upVelocity, ForceMode.Acceleration);
                 }
                 pushUp = false;
@@ -444,7 +445,9 @@ public class PlayerControllerScript : BaseControllerScript {
                 if (flapVolume > 0.3f) {
                     flapVolume = 0.3f;
                 }
-                gameController.PlaySoundEffects (flapSoundFx, flapVolume);
+                if (gameController) {
+                    gameController.PlaySoundEffects (flapSoundFx, flapVolume);
+                }
                 playFlapFx = false;
             }
         } else {
@@ -466,6 +469,9 @@ public class PlayerControllerScript : BaseControllerScript {
     }
     
     public void StateAsCaptured ( ) {
+        // Captured once: a second net or trigger hit starts no second retry.
+        if (isCaptured)
+            return;
         isCaptured = true;
         rb.isKinematic = true;
         anim.SetBool ("collide", true);
@@ -575,8 +581,7 @@ public class PlayerControllerScript : BaseControllerScript {
         isCollidingWithObstacles = false;
 
         try {
-            // Exit reports through the enter event, so listeners see an exit as another enter.
-            OnPlayerCollisionEnter ( col.gameObject.name );
+            OnPlayerCollisionExit ( col.gameObject.name );
         } catch (System.NullReferenceException) {}
     }
 
@@ -588,10 +593,11 @@ public class PlayerControllerScript : BaseControllerScript {
             OnPlayerCollisionEnter ( other.gameObject.name );
         } catch (System.NullReferenceException) {}
 
-        // The finish line calls the controller directly, so a scene without one throws here.
         if (other.gameObject.name.Equals ("FinishLine")) {
             DebugHelpers.Log (other.gameObject.name);
-            gameController.TriggerLevelComplete ();
+            if (gameController) {
+                gameController.TriggerLevelComplete ();
+            }
         }
     }
     
@@ -640,6 +646,8 @@ public class PlayerControllerScript : BaseControllerScript {
     }
     
     public void AddItemToCollections ( CollectibleItemScript item ) {
+        if (!gameController)
+            return;
         if (item.type == CollectibleItemScript.ItemType_E.COIN) {
             gameController.AddCoins (item.value);
         } else if (item.type == CollectibleItemScript.ItemType_E.GEM) {
@@ -650,11 +658,15 @@ public class PlayerControllerScript : BaseControllerScript {
     }
         
     public void PlaySoundEffects (AudioClip clip, float volume) {
-        gameController.PlaySoundEffects (clip, volume);
+        if (gameController) {
+            gameController.PlaySoundEffects (clip, volume);
+        }
     }
 
     public void PlaySoundEffects (AudioClip clip) {
-        gameController.PlaySoundEffects (clip);
+        if (gameController) {
+            gameController.PlaySoundEffects (clip);
+        }
     }
     
     public void PlayHalkSoundFx () {
