@@ -131,6 +131,7 @@ public class SoundManager : MonoBehaviour {
 			//If the source is not playing, play the clip on it
 			if(!audioFxPlayer.isPlaying)
 			{			
+				audioFxPlayer.pitch = pitch;
 				audioFxPlayer.PlayOneShot (clip, volume);
 				break;
 			}

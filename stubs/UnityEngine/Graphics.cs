@@ -160,6 +160,7 @@ namespace UnityEngine
         public bool playOnAwake = true;
         public bool loop;
         public float volume = 1f;
+        public float pitch = 1f;
         float remaining;
         bool playing;
 
