@@ -81,25 +81,30 @@ public class DownloadManagerDefault : MonoBehaviour
 
 
         //Read the header.
-        do
+        try
         {
-            // Read the header character by character.
-            line = string.Empty;
-            while ((ch = reader.ReadChar()) != '\r')
+            do
             {
-                line += ch;
-            }
+                // Read the header character by character.
+                line = string.Empty;
+                while ((ch = reader.ReadChar()) != '\r')
+                {
+                    line += ch;
+                }
             
-            // Read an extra LF character.
-            ch = reader.ReadChar();
-            LF = LF + line + "\r\n";
+                // Read an extra LF character.
+                ch = reader.ReadChar();
+                LF = LF + line + "\r\n";
 
-        } while (line.Length > 0);
+            } while (line.Length > 0);
+        }
+        // A reply cut short has no 200 status or length below, or ends at the body's first read.
+        catch (IOException) {}
 
 
         DebugHelpers.Log(LF);
 
-        if (LF.IndexOf("404") > 0)
+        if (!Regex.IsMatch(LF, @"^HTTP/\d\.\d 200\b") || !Regex.IsMatch(LF, @"Content-Length:\s\d+", RegexOptions.IgnoreCase))
         {
             isDownloadInitiated = false;
             client.Close();
@@ -155,9 +160,10 @@ public class DownloadManagerDefault : MonoBehaviour
             {
                 try 
                 {
-                    if (networkStream.DataAvailable)
+                    if (client.Poll(0, SelectMode.SelectRead))
                     {
                         read = networkStream.Read(buffer, 0, buffer.Length);
+                        if (read == 0) throw new EndOfStreamException();
                         n += read;
                         fileStream.Write(buffer, 0, read);
                     }
@@ -165,6 +171,8 @@ public class DownloadManagerDefault : MonoBehaviour
                 catch (IOException e)
                 {
 					isDownloadInitiated = false;
+					fileStream.Close();
+					client.Close();
 			        try 
 			        {
 				        OnDownloadError(e.Message);

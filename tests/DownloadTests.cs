@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using GooseGame.Example;
 using UnityEngine;
 using Xunit;
@@ -197,6 +201,77 @@ namespace GooseGame.Tests
             Assert.True(done && last == 100);
             Assert.True(File.Exists(Path.Combine(Bundles("iOS"), "level01scene")));
             Assert.False(File.Exists(Path.Combine(DataPath, "mommygoose.ios.forest.zip")));
+            NoErrors();
+        }
+
+        string error;
+        int completed;
+
+        /// <summary>
+        /// One download from a tiny server on port 80 that answers with the given head and body (no
+        /// body: the head cut short), then ends its side (by a reset when asked); returns its socket.
+        /// </summary>
+        Socket Fetch(System.Action<string> download, string head, byte[] body, bool reset = false)
+        {
+            error = null;
+            completed = 0;
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 80);
+            listener.Start();
+            Task<Socket> served = Task.Run(() =>
+            {
+                Socket s = listener.AcceptSocket();
+                s.Receive(new byte[4096]);
+                s.ReceiveTimeout = 2000;
+                s.Send(Encoding.ASCII.GetBytes(body == null ? head : head + "\r\n\r\n"));
+                s.Send(body ?? new byte[0]);
+                if (reset) s.LingerState = new LingerOption(true, 0);
+                if (reset) s.Close(); else s.Shutdown(SocketShutdown.Send);
+                return s;
+            });
+            download("http://localhost/assets/app/high/mommygoose.linux.forest.zip");
+            Socket server = served.Result;
+            listener.Stop();
+            Download(() => error != null || completed > 0, 2.1f);
+            return server;
+        }
+
+        /// <summary>Error reported, the client's socket closed and its file released.</summary>
+        void Failed(Socket server)
+        {
+            Assert.True(error != null && completed == 0);
+            try { Assert.Equal(0, server.Receive(new byte[1])); }
+            catch (SocketException e) { Assert.Equal(SocketError.ConnectionReset, e.SocketErrorCode); }   // closed with bytes unread
+            string zip = Path.Combine(DataPath, "mommygoose.linux.forest.zip");
+            if (File.Exists(zip)) new FileStream(zip, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
+        [Fact]
+        public void DownloadClientsTakeOnly200RepliesWithALengthAndReportEarlyEnds()
+        {
+            GameObject go = new GameObject("Downloader");
+            DownloadManagerDefault client = go.AddComponent<DownloadManagerDefault>();
+            DownloadManagerIOS ios = go.AddComponent<DownloadManagerIOS>();
+            client.OnDownloadError += delegate (string e) { error = e; };
+            ios.OnDownloadError += delegate (string e) { error = e; };
+            client.OnDownloadCompleted += delegate { completed++; };
+            ios.OnDownloadCompleted += delegate { completed++; };
+            byte[] zip = AssetServer.AssetServer.BatchZip("/high/mommygoose.linux.forest.zip");
+            foreach (System.Action<string> download in new System.Action<string>[] { client.DownloadLevel, ios.DownloadLevel })
+            {
+                // "404" in another header is no error; a 500 is one.
+                Fetch(download, "HTTP/1.1 200 OK\r\nAge: 404\r\nContent-Length: " + zip.Length, zip);
+                Assert.True(error == null && completed == 1);
+                Failed(Fetch(download, "HTTP/1.1 500 Internal Server Error\r\nContent-Length: 5", Encoding.ASCII.GetBytes("error")));
+                // No Content-Length (chunked).
+                Failed(Fetch(download, "HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked", Encoding.ASCII.GetBytes("5\r\nhello\r\n0\r\n\r\n")));
+                // The server ends before all bytes, by closing or by a reset.
+                Failed(Fetch(download, "HTTP/1.1 200 OK\r\nContent-Length: 1000\r\n", null));
+                Failed(Fetch(download, "HTTP/1.1 200 OK\r\nContent-Length: 1000", new byte[10]));
+                Fetch(download, "HTTP/1.1 200 OK\r\nContent-Length: 1000", new byte[10], true);
+                Assert.True(error != null && completed == 0);
+                new FileStream(Path.Combine(DataPath, "mommygoose.linux.forest.zip"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
+            Assert.True(File.Exists(Path.Combine(Bundles("iOS"), "level01scene")) && File.Exists(Path.Combine(Bundles(), "level01scene")));
             NoErrors();
         }
 
