@@ -340,6 +340,7 @@ public class GameLimitHandler : MonoBehaviour
             {
                 gameLimitTime = GetTimeStamp() - remainingTime - gameLimitTime;
                 StoreInventory.GiveItem(AppStoreAssets.GOOSE_GAME_CLOCK, gameLimitTime);
+                gameLimitTime = StoreInventory.GetItemBalance(AppStoreAssets.GOOSE_GAME_CLOCK);
 
                 if (gameTokenCount + creditToken > bonusCreditToken)
                 {

@@ -278,6 +278,13 @@ namespace GooseGame.Tests
             EngineHost.Step(1.1f);
             Assert.Equal("1", Shown("GameTokens"));
             Assert.Matches("^9m 5[0-9]s$", Shown("GameTokenTime"));
+            // The catch-up of an inventory update credits the elapsed interval; the refill clock goes on from there.
+            StoreInventory.TakeItem(AppStoreAssets.GOOSE_GAME_CLOCK, 601);
+            ui.GetComponent<GameLimitHandler>().UpdateCreditToken();
+            Assert.Equal(2, Held(AppStoreAssets.GOOSE_GAME_TOKEN));
+            EngineHost.Step(1.1f);
+            Assert.Equal(2, Held(AppStoreAssets.GOOSE_GAME_TOKEN));
+            Assert.Matches("^9m 5[0-9]s$", Shown("GameTokenTime"));
             StoreInventory.TakeItem(AppStoreAssets.GOOSE_GAME_CLOCK, 3000);
             Open("Level01");
             EngineHost.Step(2.1f);
