@@ -46,7 +46,8 @@ public class InGameLimitHandler : MonoBehaviour {
     /// </summary>
     public static void OnWatchVideoReward()
     {
-        GetCreditToken();
+        gameTokenCount = System.Math.Min(GetCreditToken() + 1, bonusCreditToken);
+        PlayerPrefs.SetInt(PREF_TOKEN_COUNT, gameTokenCount);
     }
 
     #endregion

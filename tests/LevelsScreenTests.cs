@@ -73,12 +73,15 @@ namespace GooseGame.Tests
             Choose(screen, 1);
             Assert.Equal("LevelScreen", Application.loadedLevelName);
 
-            // Before the screen's own tick, the video reward credits whole elapsed intervals once, at most three tokens.
+            // A video reward gives a token, on top of the whole intervals elapsed, at most three tokens.
+            InGameLimitHandler.OnWatchVideoReward();
+            Assert.Equal(1, PlayerPrefs.GetInt(Tokens));
+            EngineHost.Step(1.1f);
+            Assert.Equal("1", Label("TokenCount"));
             MoveClockBack(430);
             Open(false, 0f);
             InGameLimitHandler.OnWatchVideoReward();
-            InGameLimitHandler.OnWatchVideoReward();
-            Assert.Equal(1, PlayerPrefs.GetInt(Tokens));
+            Assert.Equal(3, PlayerPrefs.GetInt(Tokens));
             MoveClockBack(5000);
             Open(false, 0f);
             InGameLimitHandler.OnWatchVideoReward();
