@@ -28,6 +28,7 @@ public class AppStoreHandler : MonoBehaviour {
 	private string currentPurchaseItem = string.Empty;
 	private string storeDefaultText = "Any gold coin purchases will disable credit token limit.";
 	private bool storeMessageIsDefault = true;
+	private Coroutine storeMessageTimer;
 	private float storeMessageDelay = 2.0f;
 
 	private bool isRemoveAds = false;
@@ -157,7 +158,10 @@ public class AppStoreHandler : MonoBehaviour {
 	/// </summary>
 	private void showStoreDefaultMessageAfter(float delay) {
 		try {
-			this.StartCoroutine (this.storeWaitForRealSeconds (delay));
+			if (this.storeMessageTimer != null) {
+				this.StopCoroutine (this.storeMessageTimer);
+			}
+			this.storeMessageTimer = this.StartCoroutine (this.storeWaitForRealSeconds (delay));
 		} catch (MissingReferenceException) {
 			this.SetTextValue (this.storeText, "storeText", this.storeDefaultText);
 			this.storeMessageIsDefault = true;
@@ -210,8 +214,8 @@ public class AppStoreHandler : MonoBehaviour {
 	public void OnVirtualItemPurchaseStart(string itemId) {
 		DebugHelpers.Log ("Virtual item purchase started: " + itemId, this.outText);
 		this.currentPurchaseItem = itemId;
-		this.storePurchaseType = PURCHASE_TYPE.VIRTUAL;
 		this.OnBuyStoreItem ();
+		this.storePurchaseType = PURCHASE_TYPE.VIRTUAL;
 	}
 
 	/**
@@ -220,8 +224,8 @@ public class AppStoreHandler : MonoBehaviour {
 	public void OnMarketItemPurchaseStart(string itemId) {
 		DebugHelpers.Log ("Market item purchase started: " + itemId, this.outText);
 		this.currentPurchaseItem = itemId;
-		this.storePurchaseType = PURCHASE_TYPE.MARKET;
 		this.OnBuyStoreItem ();
+		this.storePurchaseType = PURCHASE_TYPE.MARKET;
 	}
 
 	/**
@@ -312,7 +316,7 @@ public class AppStoreHandler : MonoBehaviour {
 			if(!this.currentPurchaseItem.Equals(string.Empty)){
 				this.storePurchaseStatus = PURCHASE_STATUS.SUCCESS;
 				this.SetStoreMessage("Purchased successful. Buy more.");
-				this.OnAppStoreCurrencyBalanceChanged.Invoke (this.currentPurchaseItem);
+				this.OnAppStoreCurrencyBalanceChanged?.Invoke (this.currentPurchaseItem);
 
 				if (this.currentPurchaseItem == "mommygoose.5k_gold_coins.inapp" ||
 					this.currentPurchaseItem == "mommygoose.15k_gold_coins.inapp" ||
