@@ -76,7 +76,7 @@ public class PlayerStatInfo {
 		public object value;
 
 		public string toString() {
-			return value.ToString();
+			return value == null ? string.Empty : value.ToString();
 		}
 	}
 
