@@ -102,7 +102,9 @@ public class DownloadManagerIOS : MonoBehaviour
 
         DebugHelpers.Log(LF);
 
-        if (!Regex.IsMatch(LF, @"^HTTP/\d\.\d 200\b") || !Regex.IsMatch(LF, @"Content-Length:\s\d+", RegexOptions.IgnoreCase))
+		//Regex search string
+        Regex search = new Regex(@"(?<=Content-Length:\s)\d+", RegexOptions.IgnoreCase);
+        if (!Regex.IsMatch(LF, @"^HTTP/\d\.\d 200\b") || !search.IsMatch(LF))
         {
             isDownloadInitiated = false;
             client.Close();
@@ -117,8 +119,6 @@ public class DownloadManagerIOS : MonoBehaviour
         }
 		
 		
-		//Regex search string
-        Regex search = new Regex(@"(?<=Content-Length:\s)\d+", RegexOptions.IgnoreCase);
         //Parse the length from the response message.
         contentLength = (int)uint.Parse(search.Match(LF).Value);
 
