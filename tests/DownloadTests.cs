@@ -11,7 +11,7 @@ using Xunit;
 
 namespace GooseGame.Tests
 {
-    /// <summary>J1 boot, J2 routing, J3 asset download, J19 ads.</summary>
+    /// <summary>Boot, scene routing, asset download and ads.</summary>
     public class DownloadTests : GameTest
     {
         AssetServer.AssetServer server;

@@ -74,7 +74,7 @@ namespace GooseGame.Tests
         }
 
         [Fact]
-        public void J4_LevelPlaysFromStartMenuToTheThirdLifeLostThenRetries()
+        public void LevelPlaysFromStartMenuToTheThirdLifeLostThenRetries()
         {
             EngineHost.OpenScene("LevelScreen");
             EngineHost.Frame();
@@ -174,7 +174,7 @@ namespace GooseGame.Tests
         }
 
         [Fact]
-        public void J5_PickupsFillTheHudTheEggTargetShowsTheFinishAndItCompletesTheLevel()
+        public void PickupsFillTheHudTheEggTargetShowsTheFinishAndItCompletesTheLevel()
         {
             Fly("Level01");
             int coins = Held(AppStoreAssets.VIRTUAL_CURRENCY_COIN);
@@ -252,7 +252,7 @@ namespace GooseGame.Tests
         }
 
         [Fact]
-        public void J8_OneTokenPerStartNoneLeftRefusesAndTheClockRefillsOneEachTenMinutesUpToThree()
+        public void OneTokenPerStartNoneLeftRefusesAndTheClockRefillsOneEachTenMinutesUpToThree()
         {
             Open("Level01");
             Assert.Equal("3", Shown("GameTokens"));
@@ -299,7 +299,7 @@ namespace GooseGame.Tests
         }
 
         [Fact]
-        public void J10_ShieldBlocksLifeLossThenFadesAndHidesAndTheRadarShowsTheEggGuideFor120s()
+        public void ShieldBlocksLifeLossThenFadesAndHidesAndTheRadarShowsTheEggGuideFor120s()
         {
             Fly("Level01");
             goose.GetComponent<PlayerControllerScript>().gooseShield.CreateInstance(1);   // a clone shows, fades and hides with it
@@ -351,7 +351,7 @@ namespace GooseGame.Tests
         }
 
         [Fact]
-        public void J18_LevelTestKeepsTheScoresOfTheMainUIHandlerInTheFirstForestLevel()
+        public void LevelTestKeepsTheScoresOfTheMainUIHandlerInTheFirstForestLevel()
         {
             EngineHost.OpenScene("MainScreen");
             EngineHost.Frame();

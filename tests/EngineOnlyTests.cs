@@ -10,8 +10,8 @@ using Ani = AniMatrixController;
 
 namespace GooseGame.Tests
 {
-    /// <summary>J12 to J17: the jobs that need only the engine.</summary>
-    public class EngineJobsTests : GameTest
+    /// <summary>Scene looping, animation speed, sound, menus, player stats and rigs: the parts that need only the engine.</summary>
+    public class EngineOnlyTests : GameTest
     {
         static GameObject Go(string name, GameObject parent = null, float x = 0f)
         {
@@ -45,7 +45,7 @@ namespace GooseGame.Tests
             foreach (float x in xs) { goose.transform.position = new Vector3(x, 0f, 0f); EngineHost.Step(0.1f); }
         }
 
-        // J12 scene looping
+        // scene looping
 
         [Fact]
         public void MiddleScenesLeapfrogAheadOfThePlayerUpToTheLoopLimit()
@@ -181,7 +181,7 @@ namespace GooseGame.Tests
             NoErrors();
         }
 
-        // J13 animation speed control
+        // animation speed control
 
         static Ani.SPEED_T Preset(string name, float rate, bool onTrigger = false) => new Ani.SPEED_T { presetName = name, changeRate = rate, applyOnTrigger = onTrigger };
 
@@ -271,7 +271,7 @@ namespace GooseGame.Tests
             NoErrors();
         }
 
-        // J14 sound
+        // sound
 
         static AudioClip Clip(float seconds) => AudioClip.Create("clip", (int)(44100 * seconds), 1, 44100, false);
 
@@ -337,7 +337,7 @@ namespace GooseGame.Tests
             NoErrors();
         }
 
-        // J15 menus and help
+        // menus and help
 
         [Fact]
         public void HelpOpensOverTheMainMenuPagesThroughAndExitsBack()
@@ -416,7 +416,7 @@ namespace GooseGame.Tests
             NoErrors();
         }
 
-        // J16 player stats
+        // player stats
 
         [Fact]
         public void StatsKeepNamedIntsFloatsAndObjectsOfTheTypeFirstStored()
@@ -450,7 +450,7 @@ namespace GooseGame.Tests
             Assert.Equal("", items.ToString());
         }
 
-        // J17 rig and materials
+        // rig and materials
 
         [Fact]
         public void BonesJoinTheTargetSkeletonAndShadersAreRefreshed()
