@@ -45,13 +45,12 @@ public class AgilaScript : MonoBehaviour
             return;
         }
 
-        // True when the target is to the left of the eagle, despite its name.
-        bool isTargetRightSide = curPos.x > target.position.x;
+        bool isTargetLeftSide = curPos.x > target.position.x;
         bool isTargetBelow = curPos.y > target.position.y;
        
         if(animator.GetCurrentAnimatorStateInfo(0).IsName("Agila.Fly"))
         {
-            if(isTargetRightSide && isTargetBelow)
+            if(isTargetLeftSide && isTargetBelow)
             {   
                 if(targetDistance < 10)
                 {
@@ -61,7 +60,7 @@ public class AgilaScript : MonoBehaviour
         }
         else if(animator.GetCurrentAnimatorStateInfo(0).IsName("Agila.Glide"))
         {
-            if (isTargetRightSide && isTargetBelow)
+            if (isTargetLeftSide && isTargetBelow)
             {
                 if (targetDistance < 8)
                 {
@@ -75,7 +74,7 @@ public class AgilaScript : MonoBehaviour
         }
         else if(animator.GetCurrentAnimatorStateInfo(0).IsName("Agila.Grab"))
         {
-            if (isTargetRightSide && isTargetBelow)
+            if (isTargetLeftSide && isTargetBelow)
             {
                 if(targetDistance < 1.6f)
                 {

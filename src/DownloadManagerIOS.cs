@@ -75,7 +75,7 @@ public class DownloadManagerIOS : MonoBehaviour
 
         char ch;
         string line;
-        string LF = string.Empty;
+        string header = string.Empty;
 
 
         //Read the header.
@@ -92,7 +92,7 @@ public class DownloadManagerIOS : MonoBehaviour
             
                 // Read an extra LF character.
                 ch = reader.ReadChar();
-                LF = LF + line + "\r\n";
+                header = header + line + "\r\n";
 
             } while (line.Length > 0);
         }
@@ -100,18 +100,18 @@ public class DownloadManagerIOS : MonoBehaviour
         catch (IOException) {}
 
 
-        DebugHelpers.Log(LF);
+        DebugHelpers.Log(header);
 
 		//Regex search string
         Regex search = new Regex(@"(?<=Content-Length:\s)\d+", RegexOptions.IgnoreCase);
-        if (!Regex.IsMatch(LF, @"^HTTP/\d\.\d 200\b") || !search.IsMatch(LF))
+        if (!Regex.IsMatch(header, @"^HTTP/\d\.\d 200\b") || !search.IsMatch(header))
         {
             isDownloadInitiated = false;
             client.Close();
 
 			try 
 			{
-				OnDownloadError(LF);
+				OnDownloadError(header);
 			} 
 			catch (NullReferenceException){}
 			
@@ -120,7 +120,7 @@ public class DownloadManagerIOS : MonoBehaviour
 		
 		
         //Parse the length from the response message.
-        contentLength = (int)uint.Parse(search.Match(LF).Value);
+        contentLength = (int)uint.Parse(search.Match(header).Value);
 
 
 

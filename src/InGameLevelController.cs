@@ -64,8 +64,8 @@ public class InGameLevelController : MonoBehaviour {
 		this.gameUIHandler.GetGemScore += new InGameUIHandler.GetScoreEvent(this.GetGemScore);
 		this.gameUIHandler.GetEggScore += new InGameUIHandler.GetScoreEvent(this.GetEggScore);
 		this.gameUIHandler.GetLifeScore += new InGameUIHandler.GetScoreEvent(this.GetLifeScore);
-		this.gameUIHandler.SetCoinScore += new InGameUIHandler.SetScoreEvent(this.SetCoinScore);
-		this.gameUIHandler.SetGemScore += new InGameUIHandler.SetScoreEvent(this.SetGemScore);
+		this.gameUIHandler.AddCoinScore += new InGameUIHandler.SetScoreEvent(this.AddCoinScore);
+		this.gameUIHandler.AddGemScore += new InGameUIHandler.SetScoreEvent(this.AddGemScore);
 		this.gameUIHandler.SetEggScore += new InGameUIHandler.SetScoreEvent(this.SetEggScore);
 		this.gameUIHandler.AddEggScore += new InGameUIHandler.SetScoreEvent(this.AddEggScore);
 		this.gameUIHandler.SetTimeScore += new InGameUIHandler.SetScoreEvent(this.SetTimeScore);
@@ -220,8 +220,8 @@ public class InGameLevelController : MonoBehaviour {
 		gameUIHandler.GetGemScore -= new InGameUIHandler.GetScoreEvent(GetGemScore);
 		gameUIHandler.GetEggScore -= new InGameUIHandler.GetScoreEvent(GetEggScore);
 		gameUIHandler.GetLifeScore -= new InGameUIHandler.GetScoreEvent(GetLifeScore);
-		gameUIHandler.SetCoinScore -= new InGameUIHandler.SetScoreEvent(SetCoinScore);
-		gameUIHandler.SetGemScore -= new InGameUIHandler.SetScoreEvent(SetGemScore);
+		gameUIHandler.AddCoinScore -= new InGameUIHandler.SetScoreEvent(AddCoinScore);
+		gameUIHandler.AddGemScore -= new InGameUIHandler.SetScoreEvent(AddGemScore);
 		gameUIHandler.SetEggScore -= new InGameUIHandler.SetScoreEvent(SetEggScore);
 		gameUIHandler.AddEggScore -= new InGameUIHandler.SetScoreEvent(AddEggScore);
 		gameUIHandler.SetTimeScore -= new InGameUIHandler.SetScoreEvent(SetTimeScore);
@@ -403,15 +403,11 @@ public class InGameLevelController : MonoBehaviour {
 		return timeScore.GetTempScore ();
 	}
 
-	/// <summary>
-	/// Despite the name, this adds to the coin score instead of replacing it; the same holds for
-	/// gems.
-	/// </summary>
-	public void SetCoinScore(int score) {
+	public void AddCoinScore(int score) {
 		coinScore.Inc ((double)score);
 	}
 
-	public void SetGemScore(int score) {
+	public void AddGemScore(int score) {
 		gemScore.Inc ((double)score);
 	}
 

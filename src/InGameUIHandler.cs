@@ -28,8 +28,8 @@ public class InGameUIHandler : MonoBehaviour {
 	public event GetScoreEvent GetGemScore;
 	public event GetScoreEvent GetEggScore;
 	public event GetScoreEvent GetLifeScore;
-	public event SetScoreEvent SetCoinScore;
-	public event SetScoreEvent SetGemScore;
+	public event SetScoreEvent AddCoinScore;
+	public event SetScoreEvent AddGemScore;
 	public event SetScoreEvent SetEggScore;
 	public event SetScoreEvent AddEggScore;
 	public event SetScoreEvent SetTimeScore;
@@ -93,12 +93,12 @@ public class InGameUIHandler : MonoBehaviour {
 
 	public void AddCoins (int amount) {
 		levelCoins += amount;
-		Raise (SetCoinScore, amount);
+		Raise (AddCoinScore, amount);
 		ShowScores ();
 	}
 
 	public void AddGems (int amount) {
-		Raise (SetGemScore, amount);
+		Raise (AddGemScore, amount);
 		ShowScores ();
 	}
 

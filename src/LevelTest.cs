@@ -32,8 +32,8 @@ public class LevelTest : MonoBehaviour {
 			gameUIHandler.GetCoinScore += new InGameUIHandler.GetScoreEvent (this.GetCoinScore);
 			gameUIHandler.GetGemScore += new InGameUIHandler.GetScoreEvent (this.GetGemScore);
 			gameUIHandler.GetEggScore += new InGameUIHandler.GetScoreEvent (this.GetEggScore);
-			gameUIHandler.SetCoinScore += new InGameUIHandler.SetScoreEvent (this.SetCoinScore);
-			gameUIHandler.SetGemScore += new InGameUIHandler.SetScoreEvent (this.SetGemScore);
+			gameUIHandler.AddCoinScore += new InGameUIHandler.SetScoreEvent (this.AddCoinScore);
+			gameUIHandler.AddGemScore += new InGameUIHandler.SetScoreEvent (this.AddGemScore);
 			gameUIHandler.SetEggScore += new InGameUIHandler.SetScoreEvent (this.SetEggScore);
 			gameUIHandler.SetTimeScore += new InGameUIHandler.SetScoreEvent (this.SetTimeScore);
 			gameUIHandler.OnUseShield += new InGameUIHandler.UseInventoryItemEvent (this.OnUseShield);
@@ -94,11 +94,11 @@ public class LevelTest : MonoBehaviour {
 		timeScore.SetTempScore ((double)score);
 	}
 
-	public void SetCoinScore(int score) {
+	public void AddCoinScore(int score) {
 		coinScore.Inc ((double)score);
 	}
 
-	public void SetGemScore(int score) {
+	public void AddGemScore(int score) {
 		gemScore.Inc ((double)score);
 	}
 

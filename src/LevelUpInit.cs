@@ -247,27 +247,27 @@ public class LevelUpInit : MonoBehaviour {
 		mommyWorld8.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_8", new List<Gate>() {winterWorldGate});
 		// This gate checks level 8's egg record, although its ID says level 2. It unlocks level 9,
 		// like the forest chain above.
-		Gate forestWorld2Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_2", mommyWorld8.Scores.Values.ElementAt(1).ID, LEVEL_08_DESIRED_EGGS);
+		Gate mommyWorld8Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_2", mommyWorld8.Scores.Values.ElementAt(1).ID, LEVEL_08_DESIRED_EGGS);
 		
-		Gate prevLevelCompletionGateForestWorld3 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_8", ((Level)winterWorld.GetInnerWorldAt(0)).ID);
-		mommyWorld9.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_9", new List<Gate>() {prevLevelCompletionGateForestWorld3, forestWorld2Gate});
-		Gate forestWorld3Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_3", mommyWorld9.Scores.Values.ElementAt(1).ID, LEVEL_09_DESIRED_EGGS);
+		Gate prevLevelCompletionGateMommyWorld9 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_8", ((Level)winterWorld.GetInnerWorldAt(0)).ID);
+		mommyWorld9.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_9", new List<Gate>() {prevLevelCompletionGateMommyWorld9, mommyWorld8Gate});
+		Gate mommyWorld9Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_3", mommyWorld9.Scores.Values.ElementAt(1).ID, LEVEL_09_DESIRED_EGGS);
 		
-		Gate prevLevelCompletionGateForestWorld4 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_9", ((Level)winterWorld.GetInnerWorldAt(1)).ID);
-		mommyWorld10.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_10", new List<Gate>() {prevLevelCompletionGateForestWorld4, forestWorld3Gate});
-		Gate forestWorld4Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_4", mommyWorld10.Scores.Values.ElementAt(1).ID, LEVEL_10_DESIRED_EGGS);
+		Gate prevLevelCompletionGateMommyWorld10 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_9", ((Level)winterWorld.GetInnerWorldAt(1)).ID);
+		mommyWorld10.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_10", new List<Gate>() {prevLevelCompletionGateMommyWorld10, mommyWorld9Gate});
+		Gate mommyWorld10Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_4", mommyWorld10.Scores.Values.ElementAt(1).ID, LEVEL_10_DESIRED_EGGS);
 		
-		Gate prevLevelCompletionGateForestWorld5 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_10", ((Level)winterWorld.GetInnerWorldAt(2)).ID);
-		mommyWorld11.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_11", new List<Gate>() {prevLevelCompletionGateForestWorld5, forestWorld4Gate});
-		Gate forestWorld5Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_5", mommyWorld11.Scores.Values.ElementAt(1).ID, LEVEL_11_DESIRED_EGGS);
+		Gate prevLevelCompletionGateMommyWorld11 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_10", ((Level)winterWorld.GetInnerWorldAt(2)).ID);
+		mommyWorld11.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_11", new List<Gate>() {prevLevelCompletionGateMommyWorld11, mommyWorld10Gate});
+		Gate mommyWorld11Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_5", mommyWorld11.Scores.Values.ElementAt(1).ID, LEVEL_11_DESIRED_EGGS);
 		
-		Gate prevLevelCompletionGateForestWorld6 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_11", ((Level)winterWorld.GetInnerWorldAt(3)).ID);
-		mommyWorld12.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_12", new List<Gate>() {prevLevelCompletionGateForestWorld6, forestWorld5Gate});
-		Gate forestWorld6Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_6", mommyWorld12.Scores.Values.ElementAt(1).ID, LEVEL_12_DESIRED_EGGS);
+		Gate prevLevelCompletionGateMommyWorld12 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_11", ((Level)winterWorld.GetInnerWorldAt(3)).ID);
+		mommyWorld12.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_12", new List<Gate>() {prevLevelCompletionGateMommyWorld12, mommyWorld11Gate});
+		Gate mommyWorld12Gate = new RecordGate("eggGate_"+winterWorld.ID+"_level_6", mommyWorld12.Scores.Values.ElementAt(1).ID, LEVEL_12_DESIRED_EGGS);
 		
-		Gate prevLevelCompletionGateForestWorld7 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_12", ((Level)winterWorld.GetInnerWorldAt(4)).ID);
+		Gate prevLevelCompletionGateMommyWorld13 = new WorldCompletionGate("prevLevelCompletionGate_"+winterWorld.ID+"_level_12", ((Level)winterWorld.GetInnerWorldAt(4)).ID);
 		// Level 13 is the last in the chain, so LEVEL_13_DESIRED_EGGS appears only in mission13.
-		mommyWorld13.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_13", new List<Gate>() {prevLevelCompletionGateForestWorld7, forestWorld6Gate});
+		mommyWorld13.Gate = new GatesListAND("gate_"+forestWorld.ID+"_level_13", new List<Gate>() {prevLevelCompletionGateMommyWorld13, mommyWorld12Gate});
 
 		// add inner worlds:
 		mainWorld.AddInnerWorld(forestWorld);

@@ -501,9 +501,9 @@ public class PlayerControllerScript : BaseControllerScript {
         
         
         if (col.transform.parent) {
-            string fileName = col.transform.parent.gameObject.name;
+            string parentName = col.transform.parent.gameObject.name;
             
-            if (fileName == "NetGun") {
+            if (parentName == "NetGun") {
                 
                 float netDistance = Vector3.Distance (transform.position, col.transform.parent.position);
                 DebugHelpers.Log ("Net Distance: " + netDistance);
@@ -554,8 +554,8 @@ public class PlayerControllerScript : BaseControllerScript {
 
         if (col.transform.parent) {
             // Check the gun net's collider
-            string fileName = col.transform.parent.gameObject.name;
-            if (fileName == "NetGun" && !isCaptured) {
+            string parentName = col.transform.parent.gameObject.name;
+            if (parentName == "NetGun" && !isCaptured) {
                 float netDistance = Vector3.Distance (transform.position, col.transform.parent.position);
                 DebugHelpers.Log ("Net Distance: " + netDistance);
                 if (netDistance < 2f) {
