@@ -23,7 +23,7 @@ public class AgilaPathScript : MonoBehaviour {
             // closes 2%.
             curPos.y = Mathf.Lerp(curPos.y, yTarget, Time.deltaTime * speedToTarget);
 
-            transform.position = new Vector3(curPos.x, curPos.y, curPos.z);
+            transform.position = curPos;
         }        
     }
 }

@@ -80,7 +80,6 @@ public class AgilaScript : MonoBehaviour
                 {
                     animator.SetTrigger("grabfly");
 
-                    Vector3 xPos = target.position;
                     // Places the target just under the eagle before parenting it to the feet, or
                     // to the eagle itself, so it is carried along.
                     target.position = new Vector3(curPos.x - 1, curPos.y + 0.005f, target.position.z);

@@ -224,9 +224,6 @@ public class BearScript : AniMatrixBehaviour {
 		spawn.AddComponent<DestroyByTime>();
 
 		spawn.transform.localScale += new Vector3(.2f, .2f, .2f);
-		
-		Vector3 xPos = spawn.transform.position;
-		spawn.transform.position = new Vector3(xPos.x, xPos.y, xPos.z);
 
 		spawn.SetActive (true);
 
@@ -248,8 +245,7 @@ public class BearScript : AniMatrixBehaviour {
 		// (20, 4, 0) and the player at (10, 0, 0) it is (15, 14.5, 0).
 		Vector3 aimTo = transform.position + (new Vector3(vPlayer.x, vPlayer.y + 25, vPlayer.z) - transform.position) * .5f;
 		if (objType == 2) {
-			Vector3 xDest = transform.position + (new Vector3(vPlayer.x, vPlayer.y + 65, vPlayer.z) - transform.position) * .6f;
-			aimTo = new Vector3(xDest.x, xDest.y, xDest.z);
+			aimTo = transform.position + (new Vector3(vPlayer.x, vPlayer.y + 65, vPlayer.z) - transform.position) * .6f;
 			throwForce = 8;
 		}
 		

@@ -168,7 +168,6 @@ public class GameLimitHandler : MonoBehaviour
         gameLimitTime = StoreInventory.GetItemBalance(AppStoreAssets.GOOSE_GAME_CLOCK);
         float timeLaps = currentTimeStamp - gameLimitTime;
         int creditToken = Mathf.FloorToInt(timeLaps / addLimitDelay);
-        int remainingTime = (int)(timeLaps % addLimitDelay);
 
         if (creditToken > 0)
         {

@@ -284,7 +284,7 @@ public class InGameLevelController : MonoBehaviour {
 
 		// The average of both parts is scaled to three and rounded up; for example (0.67 + 0.75) /
 		// 2 * 3 = 2.13, which gives 3 stars.
-		double starReward = Mathf.CeilToInt ((float)((lifeStarCalc + timeStarCalc) / 2) * (float)3);
+		double starReward = Mathf.CeilToInt ((float)((lifeStarCalc + timeStarCalc) / 2) * 3);
 
 		// Keeps the reward in the range 1 to 3, so even zero lives still earn one star.
 		if (starReward > 3) {
@@ -396,7 +396,7 @@ public class InGameLevelController : MonoBehaviour {
 	}
 
 	public void SetTimeScore(int score) {
-		timeScore.SetTempScore ((double)score);
+		timeScore.SetTempScore (score);
 	}
 
 	public double GetTimeScore() {
@@ -404,31 +404,31 @@ public class InGameLevelController : MonoBehaviour {
 	}
 
 	public void AddCoinScore(int score) {
-		coinScore.Inc ((double)score);
+		coinScore.Inc (score);
 	}
 
 	public void AddGemScore(int score) {
-		gemScore.Inc ((double)score);
+		gemScore.Inc (score);
 	}
 
 	public void SetEggScore(int score) {
-		eggScore.SetTempScore ((double)score);
+		eggScore.SetTempScore (score);
 	}
 
 	public void AddEggScore(int score) {
-		eggScore.Inc ((double)score);
+		eggScore.Inc (score);
 	}
 
 	public void SetLifeScore(int score) {
-		lifeScore.SetTempScore ((double)score);
+		lifeScore.SetTempScore (score);
 	}
 
 	public void AddLifeScore(int score) {
-		lifeScore.Inc ((double)score);
+		lifeScore.Inc (score);
 	}
 
 	public void DecLifeScore(int score) {
-		lifeScore.Dec ((double)score);
+		lifeScore.Dec (score);
 	}
 
 	public bool OnUseShield() {

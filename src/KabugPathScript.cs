@@ -22,7 +22,7 @@ public class KabugPathScript : MonoBehaviour {
             Vector3 pos = transform.position;
             float kTargetY = kabug.getTargetPosition ().y + heightOffset;
             pos.y = Mathf.Lerp (pos.y, kTargetY, Time.deltaTime * speedToTarget);
-            transform.position = new Vector3 (pos.x, pos.y, pos.z);
+            transform.position = pos;
         }
     }
 }

@@ -91,22 +91,22 @@ public class LevelTest : MonoBehaviour {
 	}
 
 	public void SetTimeScore(int score) {
-		timeScore.SetTempScore ((double)score);
+		timeScore.SetTempScore (score);
 	}
 
 	public void AddCoinScore(int score) {
-		coinScore.Inc ((double)score);
+		coinScore.Inc (score);
 	}
 
 	public void AddGemScore(int score) {
-		gemScore.Inc ((double)score);
+		gemScore.Inc (score);
 	}
 
 	/// <summary>
 	/// Unlike the main controller, this adds eggs instead of setting the count.
 	/// </summary>
 	public void SetEggScore(int score) {
-		eggScore.Inc ((double)score);
+		eggScore.Inc (score);
 	}
 
 	public bool OnUseShield() {

@@ -6,7 +6,7 @@ public class MaterialReloader : MonoBehaviour {
 	void Start () {
 		// Uses the skinned renderer if there is one, otherwise the mesh renderer; without either,
 		// this throws.
-		Material[] materials = (bool) GetComponent<SkinnedMeshRenderer> () ? GetComponent<SkinnedMeshRenderer> ().materials : GetComponent<MeshRenderer> ().materials;
+		Material[] materials = GetComponent<SkinnedMeshRenderer> () ? GetComponent<SkinnedMeshRenderer> ().materials : GetComponent<MeshRenderer> ().materials;
 
 		foreach (Material m in materials) {
 			DebugHelpers.Log ("Material Name: " + m.shader.name);

@@ -128,7 +128,7 @@ public class PlayerControllerScript : BaseControllerScript {
         // Frozen on z and tilt so a knock pushes it only within the play plane.
         pusherBody.constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
 
-        capturePositionIndicator = (GameObject) Instantiate( new GameObject());
+        capturePositionIndicator = Instantiate( new GameObject());
         capturePositionIndicator.name = "CapturePositionIndicator";
         
         lastPosition = transform.position;
@@ -205,7 +205,7 @@ public class PlayerControllerScript : BaseControllerScript {
                 // While dashing without a flap, vertical speed is damped by 30% each fixed step to
                 // keep the dash level.
                 vec.y *= 0.7f;
-                rb.velocity = new Vector3 (vec.x, vec.y, vec.z);
+                rb.velocity = vec;
             }
             
             
@@ -299,8 +299,7 @@ public class PlayerControllerScript : BaseControllerScript {
     void Update () {
         // If captured by net, set the position to the net
         if (isCaptured && capturedByNet) {
-            Vector3 catpos = capturePositionIndicator.transform.position;
-            transform.position = new Vector3 (catpos.x, catpos.y, catpos.z);
+            transform.position = capturePositionIndicator.transform.position;
         }
 
         if (isGameOver || isCaptured) {
@@ -311,7 +310,7 @@ public class PlayerControllerScript : BaseControllerScript {
         if (!isGameStarted) {
             Vector3 pos = transform.position;
             pos.x += forwardSpeedOffset * Time.deltaTime;
-            transform.position = new Vector3 (pos.x, pos.y, pos.z);
+            transform.position = pos;
         } else {
             bool jumpNext = false;
             bool dashNext = false;
@@ -520,10 +519,8 @@ public class PlayerControllerScript : BaseControllerScript {
         }
         
         if (col.gameObject.name == "CaptureTrigger") {
-            Vector3 cPos = col.contacts[0].point;
-            
             // Update position of capturePositionIndicator
-            capturePositionIndicator.transform.position = new Vector3 (cPos.x, cPos.y, cPos.z);
+            capturePositionIndicator.transform.position = col.contacts[0].point;
             // The indicator follows the capture trigger, and Update copies its position onto the
             // goose each frame.
             capturePositionIndicator.transform.parent = col.transform;

@@ -84,7 +84,7 @@ public class PowerUpHandler : MonoBehaviour {
     {
         for (int index = 0; index < count; index++ )
         {
-            GameObject clone = Instantiate(this.gameObject) as GameObject;
+            GameObject clone = Instantiate(this.gameObject);
             // The clone's own handler stays off, so its Start does not hide it when first shown.
             clone.GetComponent<PowerUpHandler>().enabled = false;
             powerUps.Add(clone);

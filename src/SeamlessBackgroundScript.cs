@@ -43,7 +43,7 @@ public class SeamlessBackgroundScript : MonoBehaviour {
 
             pos.x = pos.x - (speedOffset * (forwardSpeed / 2));
 
-            transform.position = new Vector3(pos.x, pos.y, pos.z);
+            transform.position = pos;
         }
 
 	}

@@ -33,9 +33,6 @@ public class SnowBallScript : MonoBehaviour {
 
         spawn.transform.localScale += new Vector3(.22f, .22f, .22f);
 
-        Vector3 lPos = spawn.transform.position;
-        spawn.transform.position = new Vector3(lPos.x, lPos.y, lPos.z);
-
         spawn.SetActive(true);
 
         // Deactivating first stops further collision callbacks before the end-of-frame destroy.

@@ -77,7 +77,6 @@ public class SoundManager : MonoBehaviour {
 			audioFxPlayers[i].playOnAwake = false;
 		}
 
-		audioMusicPlayer = new AudioSource();
 		audioMusicPlayer = this.gameObject.AddComponent<AudioSource>();
 		audioMusicPlayer.playOnAwake = true;
 		audioMusicPlayer.loop = true;

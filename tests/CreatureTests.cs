@@ -252,7 +252,7 @@ namespace GooseGame.Tests
             GameObject path = Make("KabugPath", 10f, 4f);
             GameObject kabugObject = Make("Kabug", 10f, 4f);
             kabugObject.AddComponent<Animator>();
-            SplineWalker walker = Walker(kabugObject, path, -20f, 4f, SplineWalkerMode.Loop);
+            Walker(kabugObject, path, -20f, 4f, SplineWalkerMode.Loop);
             KabugScript kabug = kabugObject.AddComponent<KabugScript>();
             kabug.target = goose.transform;
             path.AddComponent<KabugPathScript>().kabug = kabug;

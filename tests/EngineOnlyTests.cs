@@ -430,8 +430,8 @@ namespace GooseGame.Tests
             items.DecrementValue("coins");
             items.Add("time", 2.1f);
             items.IncrementValue("time", 0.5f);
-            items.Add("level", (object)"Level01");
-            items.Update("level", (object)"Level02");
+            items.Add("level", "Level01");
+            items.Update("level", "Level02");
             Assert.Equal(2.6f, items.FloatValue("time"), 4);
             Assert.Equal("coins: 13\ntime: 3\nlevel: Level02\n", items.ToString());
 

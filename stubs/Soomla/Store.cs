@@ -393,7 +393,7 @@ namespace Soomla.Store
             else
             {
                 // Counts never go below 0 nor past int.MaxValue.
-                newBalance = (int)Math.Clamp(oldBalance + change, 0L, (long)int.MaxValue);
+                newBalance = (int)Math.Clamp(oldBalance + change, 0L, int.MaxValue);
             }
             balances[item.ItemId] = newBalance;
 
