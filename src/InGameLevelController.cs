@@ -108,31 +108,31 @@ public class InGameLevelController : MonoBehaviour {
 		int missionCount = 2;
 
 		if (levelIndex == 1) {
-			missionCount = 1;
+			missionCount = LevelUpInit.LEVEL_01_DESIRED_EGGS;
 		}else if (levelIndex == 2) {
-			missionCount = 1;
+			missionCount = LevelUpInit.LEVEL_02_DESIRED_EGGS;
 		}else if (levelIndex == 3) {
-			missionCount = 2;
+			missionCount = LevelUpInit.LEVEL_03_DESIRED_EGGS;
 		}else if (levelIndex == 4) {
-			missionCount = 4;
+			missionCount = LevelUpInit.LEVEL_04_DESIRED_EGGS;
 		}else if (levelIndex == 5) {
-			missionCount = 6;
+			missionCount = LevelUpInit.LEVEL_05_DESIRED_EGGS;
 		}else if (levelIndex == 6) {
-			missionCount = 8;
+			missionCount = LevelUpInit.LEVEL_06_DESIRED_EGGS;
 		}else if (levelIndex == 7) {
-			missionCount = 10;
+			missionCount = LevelUpInit.LEVEL_07_DESIRED_EGGS;
 		}else if (levelIndex == 8) {
-			missionCount = 4;
+			missionCount = LevelUpInit.LEVEL_08_DESIRED_EGGS;
 		}else if (levelIndex == 9) {
-			missionCount = 5;
+			missionCount = LevelUpInit.LEVEL_09_DESIRED_EGGS;
 		}else if (levelIndex == 10) {
-			missionCount = 6;
+			missionCount = LevelUpInit.LEVEL_10_DESIRED_EGGS;
 		}else if (levelIndex == 11) {
-			missionCount = 7;
+			missionCount = LevelUpInit.LEVEL_11_DESIRED_EGGS;
 		}else if (levelIndex == 12) {
-			missionCount = 8;
+			missionCount = LevelUpInit.LEVEL_12_DESIRED_EGGS;
 		}else if (levelIndex == 13) {
-			missionCount = 10;
+			missionCount = LevelUpInit.LEVEL_13_DESIRED_EGGS;
 		}
 
 		return missionCount;

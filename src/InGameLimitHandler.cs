@@ -165,9 +165,9 @@ public class InGameLimitHandler : MonoBehaviour {
         if (creditToken > 0)
         {
             int giveToken = gameTokenCount + creditToken;
-            if (giveToken >= 3)
+            if (giveToken >= bonusCreditToken)
             {
-                giveToken = 3;
+                giveToken = bonusCreditToken;
             }
             PlayerPrefs.SetInt(PREF_TOKEN_COUNT, giveToken);
             gameTokenCount = giveToken;
