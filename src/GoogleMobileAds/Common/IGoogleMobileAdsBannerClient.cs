@@ -1,8 +1,3 @@
-#region
-
-
-#endregion
-
 namespace GoogleMobileAds.Common
 {
     using Api;
